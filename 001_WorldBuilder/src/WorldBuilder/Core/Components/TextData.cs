@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using CsvHelper;
+using System.IO;
+using System.Linq;
+using CsvHelper.Configuration;
+using System.Globalization;
+using Newtonsoft.Json;
+
+namespace WorldBuilder.Core.Components
+{
+    /// <summary>
+    /// Localised texts parsed from a CSV table whose header row names a "key" column and columns
+    /// named after SystemLanguage values.
+    /// </summary>
+    public class TextData
+    {
+        class Language
+        {
+            public string Key;
+            public int Index;
+        }
+
+        [JsonIgnore]
+        private Dictionary<string, List<string>> m_TextLibrary = new Dictionary<string, List<string>>();
+
+        [JsonPropertyAttribute("AssetGuid")]
+        private string m_AssetGuid;
+
+        [JsonIgnore]
+        public Dictionary<string, List<string>> TextLibrary
+        {
+            get { return m_TextLibrary; }
+        }
+
+        [JsonIgnore]
+        private List<Language> m_Languages = new List<Language>();
+
+        [JsonIgnore]
+        public int EntriesCount { get; private set; } = 0;
+        [JsonIgnore]
+        private bool m_EntriesCounted = false;
+
+        [JsonIgnore]
+        public string AssetGuid
+        {
+            get { return m_AssetGuid; }
+        }
+
+        public string GetText(string key)
+        {
+            // With no entries the whole input was stored as plain text under "key".
+            if (EntriesCount == 0) // There's no text registered, it's only the key given
+                return m_TextLibrary["key"][0];
+
+            int index = GetLanguageIndex();
+            // The language index is a CSV column number but is used to index a list in
+            // header-match order; a missing key throws.
+            string text = m_TextLibrary[key][index];
+
+            // Falls back to "english" and then "key" at the same index, each of which must be
+            // present as an entry row or this throws.
+            if (string.IsNullOrEmpty(text))
+                text = m_TextLibrary["english"][index];
+
+            if (string.IsNullOrEmpty(text))
+                text = m_TextLibrary["key"][index];
+
+            if (string.IsNullOrEmpty(text))
+                text = "NO TEXT FOUND";
+
+            return text;
+        }
+
+        public void AssignValue(string value)
+        {
+            m_Languages.Clear();
+            m_TextLibrary.Clear();
+
+            m_EntriesCounted = false;
+            EntriesCount = 0;
+
+            CsvConfiguration config = new CsvConfiguration(CultureInfo.InvariantCulture);
+            // Short rows are allowed; missing fields come back as null instead of an error.
+            config.MissingFieldFound = null;
+
+            bool isChart = true;
+            bool parsedHeaders = false;
+
+            // The text goes through a fixed temp file, so concurrent calls share and overwrite the
+            // same file.
+            string path = Path.GetTempPath() + "tmptextfile.txt";
+            File.WriteAllText(path, value);
+
+            using (StreamReader sr = new StreamReader(path))
+            {
+                using (CsvReader csv = new CsvReader(sr, config))
+                {
+                    // Computed before the headers are read, while m_Languages is still empty, so
+                    // it is always 0 and column 0 is used as the key.
+                    int languageColumnIndex = GetLanguageIndex();
+                    while (csv.Read())
+                    {
+                        if (isChart)
+                        {
+                            if (parsedHeaders)
+                            {
+                                GetEntries(csv, languageColumnIndex);
+                                continue;
+                            }
+                            else
+                            {
+                                GetHeaders(csv, out isChart);
+                                parsedHeaders = true;
+                            }
+                        }
+
+                        // Input without a valid header is treated as one plain text stored whole
+                        // under "key".
+                        if (!isChart)
+                        {
+                            m_TextLibrary.Add("key", new List<string>());
+                            m_TextLibrary["key"].Add(value);
+                            break;
+                        }
+                    }
+
+                    csv.Dispose();
+                }
+
+                sr.Dispose();
+                sr.Close();
+            }
+
+            File.Delete(path);
+        }
+
+        void GetHeaders(CsvReader csv, out bool isChart)
+        {
+            bool validKeyParsed = false;
+
+            // Only as many columns as there are candidate names are checked, starting at column 0.
+            List<string> languages = new List<string>() { "key" };
+            languages.AddRange(Enum.GetNames(typeof(SystemLanguage)).ToList());
+
+            for (int i = 0; i < languages.Count; i++)
+            {
+                string field = csv.GetField(i)?.ToLower();
+
+                if (string.IsNullOrEmpty(field))
+                    continue;
+
+                foreach (string language in languages)
+                {
+                    if (field == language.ToLower())
+                    {
+                        int index = i;
+                        m_Languages.Add(new Language() { Index = index, Key = field });
+                        break;
+                    }
+                }
+            }
+
+            foreach (Language language in m_Languages)
+            {
+                if (language.Key == "key")
+                {
+                    validKeyParsed = true;
+                    break;
+                }
+            }
+
+            // A table needs the key column plus at least one language.
+            if (m_Languages.Count <= 1 || !validKeyParsed)
+            {
+                m_TextLibrary.Clear();
+                isChart = false;
+            }
+            else
+            {
+                isChart = true;
+            }
+        }
+
+        void GetEntries(CsvReader csv, int keyIndex)
+        {
+            string key = csv.GetField(keyIndex);
+
+            // A duplicated key throws here.
+            m_TextLibrary.Add(key, new List<string>());
+
+            foreach (Language language in m_Languages)
+            {
+                string field = csv.GetField(language.Index);
+
+                if (string.IsNullOrEmpty(field))
+                    field = "";
+
+                m_TextLibrary[key].Add(field);
+
+                // Counts the languages once, from the first entry row.
+                if (!m_EntriesCounted)
+                    EntriesCount++;
+            }
+
+            m_EntriesCounted = true;
+        }
+
+        private int GetLanguageIndex()
+        {
+            SystemLanguage language = Application.systemLanguage;
+
+            foreach (Language lang in m_Languages)
+            {
+                if (lang.Key == language.ToString().ToLower())
+                {
+                    return lang.Index;
+                }
+            }
+
+            // With no matching language column the first column is used.
+            return 0;
+        }
+
+        public void SetAsset(Guid guid)
+        {
+            m_AssetGuid = guid.ToString();
+        }
+    }
+}
