@@ -49,6 +49,14 @@ namespace WorldBuilder.AssetManagment
         /// This asset is can be applied to other objects using a special specified feature. (Filtered Material)
         /// </summary>
         AppliableViaSpecialFeature = 1 << 5,
+        /// <summary>
+        /// This asset is not listed for the creator.
+        /// </summary>
+        Hidden = 1 << 6,
+        /// <summary>
+        /// This asset is used by the builder itself and is not imported or placed by the creator.
+        /// </summary>
+        Internal = 1 << 7,
     }
     /// <summary>
     /// Stored as byte values; values are grouped in ranges and skip numbers, so keep existing
@@ -79,7 +87,12 @@ namespace WorldBuilder.AssetManagment
         Material = 80,
         SkyBox = 120,
         Texture = 121,
-        Animation = 122
+        Animation = 122,
+        Environment = 123,
+
+        Scene = 200,
+        Project = 201,
+        Template = 202
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ namespace WorldBuilder.AssetManagment
                     var videoLoadProcess = new DownloadVideoWebRequestProcess("LoadVideo", importPaths[0]);
                     videoLoadProcess.onFinished += (status => 
                     {
-                        if (status == Daltavio.Processes.Process.ProcessStatus.COMPLETED)
+                        if (status == Daltavio.Processes.Process.ProcessStatus.Success)
                         {
                             var binary = videoLoadProcess.ResultData;
                             // The original file name is stored next to the binary data.
@@ -56,7 +56,7 @@ namespace WorldBuilder.AssetManagment
                 var ImageSequenceLoadProcess = new CreateWBBFileForImageSequenceProcess(referenceProvider, importPaths, assetFilePath);
                 ImageSequenceLoadProcess.onFinished += (status => 
                 {
-                    if (status == Daltavio.Processes.Process.ProcessStatus.COMPLETED)
+                    if (status == Daltavio.Processes.Process.ProcessStatus.Success)
                     {
                         onAssetImportedEvent?.Invoke(id);
                     }

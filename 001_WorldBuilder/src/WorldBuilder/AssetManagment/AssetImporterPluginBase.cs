@@ -12,7 +12,7 @@ namespace WorldBuilder.AssetManagment
     /// Base for importer plugins: registers a settings page in the importers menu and draws the
     /// shared header before handing over to the derived page.
     /// </summary>
-    public abstract class AssetImporterPluginBase : PluginBase, IAssetImporter
+    public abstract class AssetImporterPluginBase : PluginBase, WorldBuilder.Plugins.IAssetImporter
     {
         private const string ASSET_TYPE_LABEL_KEY               = "ASSET_IMPORTER_BASE_ASSET_TYPE_LABEL";
         private const string ASSET_TYPE_NAME_LABEL_KEY          = "ASSET_IMPORTER_BASE_ASSET_TYPE_NAME_LABEL";

@@ -24,7 +24,7 @@ namespace WorldBuilder.AssetManagment
         /// </summary>
         private static Dictionary<AssetTypes, AssetTypeSettings> m_SettingsByAssetType = new Dictionary<AssetTypes, AssetTypeSettings>()
         {
-            { AssetTypes.Undefined,     AssetTypeSettings.None },
+            { AssetTypes.Undefined,     AssetTypeSettings.Nothing },
             { AssetTypes.Model3d,       AssetTypeSettings.Placable | AssetTypeSettings.FixedSlot },
             { AssetTypes.SkyBox,        AssetTypeSettings.Placable | AssetTypeSettings.FixedSlot },
             { AssetTypes.Material,      AssetTypeSettings.Placable | AssetTypeSettings.FixedSlot },

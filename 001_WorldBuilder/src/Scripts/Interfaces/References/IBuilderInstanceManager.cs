@@ -2,13 +2,6 @@ using Daltavio.Processes;
 using System.Collections.Generic;
 using UnityEngine;
 using WorldBuilder.AssetManagment;
-using WorldBuilder.Characters;
-using WorldBuilder.Core.Scripts.Serialization;
-using WorldBuilder.Locations;
-using WorldBuilder.PlayerController;
-using WorldBuilder.Presentations;
-using WorldBuilder.Prototypes;
-using WorldBuilder.Serialization;
 
 namespace Scripts.Interfaces.References
 {

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Rendering;
-using UnityEngine.UI;
 using WorldBuilder.AssetManagment;
 using WorldBuilder.Signals;
 
@@ -41,7 +40,8 @@ namespace WorldBuilder.Core.Components
             Normal,
             Pushed,
             Clicked,
-            Deactivated
+            Deactivated,
+            Toggled
         }
 
         // Constant variables

@@ -30,6 +30,15 @@ namespace WorldBuilder.Core.Components
         public const int GIZMO_LAYER = 10;
 
         /// <summary>
+        /// Layers by role, cast to int for GameObject.layer; Panel (a free layer) holds button parts.
+        /// </summary>
+        public enum LayerCategory
+        {
+            Default = DEFAULT_LAYER,
+            Panel = 29
+        }
+
+        /// <summary>
         /// This flag is static and shared by every component. It must be set before
         /// deserialization, because GetObjectFromAssetGuid branches on it.
         /// </summary>
