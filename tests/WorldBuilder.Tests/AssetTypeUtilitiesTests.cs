@@ -12,6 +12,7 @@ namespace WorldBuilder.Tests
     /// <summary>
     /// A9: the rules per asset type.
     /// </summary>
+    [Collection("Engine")]
     public class AssetTypeUtilitiesTests
     {
         #region Methods

@@ -17,6 +17,7 @@ namespace WorldBuilder.Tests
     /// <summary>
     /// A3: unpacking project templates and listing the template folders.
     /// </summary>
+    [Collection("Engine")]
     public class ProjectTemplateTests : IDisposable
     {
         #region Methods

@@ -90,9 +90,7 @@ namespace WorldBuilder.Parameter
             }
             else
             {
-                // String wrappers get no parse function, so the "old value" passed to listeners is
-                // the new value.
-                m_Parameters[key] = new InvocableParameter<string>(value, null);
+                m_Parameters[key] = new InvocableParameter<string>(value, text => text);
             }
         }
 

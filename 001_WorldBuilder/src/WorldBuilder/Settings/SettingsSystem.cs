@@ -93,6 +93,7 @@ namespace  WorldBuilder.Settings
 
             // A file with no "settings" entry leaves container.settings null, and this loop then
             // throws.
+            bool parsedUnknown = false;
             foreach (var element in container.settings)
             {
                 if (element.settingType == SettingType.String) m_ParameterSystem.WriteString(element.key, element.value);
@@ -104,12 +105,13 @@ namespace  WorldBuilder.Settings
                     Debug.LogWarning("Unknown settingType detected while loading setting with key = " + element.key + " and value = " + element.value + ". Trying to parse and save with resulting settingType.");
                     
                     m_ParameterSystem.TryParseAndWrite(element.key, element.value);
-                    
-                    // An entry of Unknown type is rewritten with the type it was parsed as. Save
-                    // runs once for each such entry while loading.
-                    Save();
+                    parsedUnknown = true;
                 }
             }
+
+            // An entry of Unknown type is rewritten with the type it was parsed as, once all
+            // entries are loaded.
+            if (parsedUnknown) Save();
         }
 
         /// <summary>

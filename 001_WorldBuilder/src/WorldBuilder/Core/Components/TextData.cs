@@ -59,13 +59,12 @@ namespace WorldBuilder.Core.Components
             // header-match order; a missing key throws.
             string text = m_TextLibrary[key][index];
 
-            // Falls back to "english" and then "key" at the same index, each of which must be
-            // present as an entry row or this throws.
+            // Falls back to the English text and then to the key.
             if (string.IsNullOrEmpty(text))
-                text = m_TextLibrary["english"][index];
+                text = m_TextLibrary[key][Math.Max(0, m_Languages.FindIndex(l => l.Key == "english"))];
 
             if (string.IsNullOrEmpty(text))
-                text = m_TextLibrary["key"][index];
+                text = key;
 
             if (string.IsNullOrEmpty(text))
                 text = "NO TEXT FOUND";

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace WorldBuilder.AssetManagment
+{
+    /// <summary>
+    /// Icons and name keys of the asset types; the name texts ship in the builder's localization.
+    /// </summary>
+    public class AssetDataProvider : IAssetDataProvider
+    {
+        #region Methods
+        /// <summary>
+        /// Makes one icon per asset type.
+        /// </summary>
+        public AssetDataProvider()
+        {
+            foreach (AssetTypes assetType in Enum.GetValues(typeof(AssetTypes)))
+            {
+                // Blank placeholder for the icon art of this asset type.
+                m_Icons[assetType] = new Texture2D(ICON_SIZE, ICON_SIZE) { name = assetType + "Icon" };
+            }
+        }
+
+        /// <summary>
+        /// The icon of the asset type.
+        /// </summary>
+        public Texture2D GetIconByAssetType(AssetTypes assetType)
+        {
+            return m_Icons[assetType];
+        }
+
+        /// <summary>
+        /// "ASSET_TYPE_" + the type's name in upper case + "_NAME", e.g. ASSET_TYPE_MODEL3D_NAME.
+        /// </summary>
+        public string GetNameLocalizationKeyForAssetType(AssetTypes assetType)
+        {
+            return "ASSET_TYPE_" + assetType.ToString().ToUpperInvariant() + "_NAME";
+        }
+        #endregion
+
+        #region Fields
+        private const int ICON_SIZE = 64;
+        private readonly Dictionary<AssetTypes, Texture2D> m_Icons = new Dictionary<AssetTypes, Texture2D>();
+        #endregion
+    }
+}

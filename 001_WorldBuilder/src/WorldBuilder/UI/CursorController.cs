@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace WorldBuilder.UI
+{
+    /// <summary>
+    /// Sets the engine cursor to the texture of each cursor mode.
+    /// </summary>
+    public class CursorController : ICursorController
+    {
+        #region Methods
+        /// <summary>
+        /// Makes one cursor texture per mode.
+        /// </summary>
+        public CursorController()
+        {
+            foreach (ICursorController.Modes mode in Enum.GetValues(typeof(ICursorController.Modes)))
+            {
+                // Blank placeholder for the cursor art of this mode.
+                m_Textures[mode] = new Texture2D(CURSOR_SIZE, CURSOR_SIZE) { name = mode + "Cursor" };
+            }
+        }
+
+        /// <summary>
+        /// Shows the mode's cursor, its hotspot at the texture's top left pixel.
+        /// </summary>
+        public void SetCursor(ICursorController.Modes mode)
+        {
+            UnityEngine.Cursor.SetCursor(m_Textures[mode], new Vector2(0f, 0f), CursorMode.Auto);
+        }
+        #endregion
+
+        #region Fields
+        private const int CURSOR_SIZE = 32;
+        private readonly Dictionary<ICursorController.Modes, Texture2D> m_Textures = new Dictionary<ICursorController.Modes, Texture2D>();
+        #endregion
+    }
+}
