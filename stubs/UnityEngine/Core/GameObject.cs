@@ -144,7 +144,8 @@ namespace UnityEngine
             return copy;
         }
 
-        internal Component AddComponent(Type type)
+        /// <summary>Adds a new component of the given type; as <see cref="AddComponent{T}"/>.</summary>
+        public Component AddComponent(Type type)
         {
             if (m_Transform is not null && type.IsInstanceOfType(m_Transform))
             {
@@ -152,6 +153,7 @@ namespace UnityEngine
             }
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
+            CreateSerializedFields(c);
             if (c is Transform t)
             {
                 // A RectTransform replaces the plain Transform, keeping pose and hierarchy.
@@ -218,6 +220,30 @@ namespace UnityEngine
                 copy.m_Transform.m_Children.Add(childCopy);
             }
             return copy;
+        }
+
+        /// <summary>
+        /// As Unity's serializer does for a new component: a serialized field (public or [SerializeField]) of a
+        /// [Serializable] class type with a parameterless constructor (e.g. a UnityEvent) that is null gets an instance.
+        /// </summary>
+        private static void CreateSerializedFields(Component c)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |
+                BindingFlags.DeclaredOnly;
+            for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(flags))
+                {
+                    Type type = f.FieldType;
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && type.IsClass &&
+                        !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) &&
+                        !typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null &&
+                        f.GetValue(c) == null)
+                    {
+                        f.SetValue(c, Activator.CreateInstance(type));
+                    }
+                }
+            }
         }
 
         private static void Remap(Component clone, Dictionary<Object, Object> map)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Collider / BoxCollider / MeshCollider (Unity engine): collider shapes with their
-// world-space bounds; no physics simulation runs.
+// world-space bounds; no forces are simulated (trigger messages: TriggerMessages.cs).
 using System;
 
 namespace UnityEngine
@@ -22,6 +22,11 @@ namespace UnityEngine
         #endregion
 
         #region Methods
+        static Collider()
+        {
+            Engine.OnFrame += TriggerMessages.Step;
+        }
+
         /// <summary>
         /// The point of the bounds nearest to the given world position (the position itself when inside).
         /// </summary>
@@ -84,6 +89,18 @@ namespace UnityEngine
         #endregion
 
         #region Methods
+        /// <summary>
+        /// As in Unity, a mesh collider added to an object with a MeshFilter takes the filter's mesh.
+        /// </summary>
+        private void Awake()
+        {
+            MeshFilter filter = GetComponent<MeshFilter>();
+            if (sharedMesh == null && filter != null)
+            {
+                sharedMesh = filter.sharedMesh;
+            }
+        }
+
         internal override Bounds LocalBounds()
         {
             return sharedMesh == null ? new Bounds(Vector3.zero, Vector3.zero) : sharedMesh.bounds;

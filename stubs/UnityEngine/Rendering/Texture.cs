@@ -13,6 +13,7 @@ namespace UnityEngine
         RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5,
+        RGBAFloat = 20,
     }
 
     /// <summary>

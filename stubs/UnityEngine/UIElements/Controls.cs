@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UIElements controls (Unity engine): TextElement, Label, Button, BaseField<T>, TextField,
-// Toggle, DropdownField and TreeView - elements holding text or a value, raising clicks and value changes.
+// Toggle, DropdownField, Image and TreeView - elements holding text or a value, raising clicks and value changes.
 using System;
 using System.Collections.Generic;
 
@@ -161,6 +161,15 @@ namespace UnityEngine.UIElements
             if (defaultIndex >= 0 && defaultIndex < this.choices.Count) SetValueWithoutNotify(this.choices[defaultIndex]);
         }
         #endregion
+    }
+
+    /// <summary>
+    /// An element showing a texture.
+    /// </summary>
+    public class Image : VisualElement
+    {
+        /// <summary>The texture shown.</summary>
+        public Texture image { get; set; }
     }
 
     /// <summary>

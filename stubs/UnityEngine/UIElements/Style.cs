@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UIElements style types (Unity engine): IStyle, StyleFloat, StyleEnum<T>, DisplayStyle,
-// CustomStyleProperty<T> and ICustomStyle - plain holders of the style values set on an element.
+// Stand-in for UnityEngine.UIElements style types (Unity engine): IStyle, StyleFloat, StyleLength, StyleEnum<T>,
+// DisplayStyle, CustomStyleProperty<T> and ICustomStyle - plain holders of the style values set on an element.
 namespace UnityEngine.UIElements
 {
     /// <summary>
@@ -33,6 +33,18 @@ namespace UnityEngine.UIElements
         /// Converts a float to a style value.
         /// </summary>
         public static implicit operator StyleFloat(float v) => new StyleFloat(v);
+    }
+
+    /// <summary>
+    /// A length style value in pixels.
+    /// </summary>
+    public struct StyleLength
+    {
+        /// <summary>The length in pixels.</summary>
+        public float value;
+
+        /// <summary>Converts a pixel length to a style value.</summary>
+        public static implicit operator StyleLength(float v) => new StyleLength { value = v };
     }
 
     /// <summary>
@@ -70,6 +82,10 @@ namespace UnityEngine.UIElements
         StyleFloat flexShrink { get; set; }
         /// <summary>Whether the element is shown (Flex) or hidden (None).</summary>
         StyleEnum<DisplayStyle> display { get; set; }
+        /// <summary>The element's width.</summary>
+        StyleLength width { get; set; }
+        /// <summary>The element's height.</summary>
+        StyleLength height { get; set; }
     }
 
     /// <summary>

@@ -169,6 +169,8 @@ namespace UnityEngine.UIElements
             public StyleFloat flexGrow { get; set; }
             public StyleFloat flexShrink { get; set; }
             public StyleEnum<DisplayStyle> display { get; set; }
+            public StyleLength width { get; set; }
+            public StyleLength height { get; set; }
         }
 
         /// <summary>

@@ -212,6 +212,7 @@ namespace WorldBuilder.AssetManagment
         public void OnBeforeSerialize()
         {
             m_IdString = m_Id.ToString();
+            m_Origin?.OnBeforeSerialize();
             m_IconRaw = m_Icon == null ? null : m_Icon.EncodeToPNG();
             m_ThumbnailsSerialized.Clear();
             m_ThumbnailTypesSerialized.Clear();
@@ -236,6 +237,7 @@ namespace WorldBuilder.AssetManagment
             // Throws if m_IdString is null or badly formed, so a meta file without a valid id
             // fails to load.
             m_Id = new Guid(m_IdString);
+            m_Origin?.OnAfterDeserialize();
             LoadIconAndThumbnails();
         }
 

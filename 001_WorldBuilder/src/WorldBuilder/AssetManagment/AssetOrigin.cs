@@ -75,8 +75,8 @@ namespace WorldBuilder.AssetManagment
         private Texture2D m_CreatorIcon;
 
         /// <summary>
-        /// Unity calls this directly; when saving with Newtonsoft.Json it only runs if the outer
-        /// code calls it, since this class has no OnSerializing hook.
+        /// Unity calls this directly; when saving with Newtonsoft.Json the owning AssetMetaData
+        /// calls it, since this class has no OnSerializing hook.
         /// </summary>
         public void OnBeforeSerialize()
         {

@@ -87,6 +87,7 @@ namespace WorldBuilder.Core.Components
 
             // Range is applied before the value so the value is interpreted within the new limits.
             m_XRKnob.SetRotationRange(m_MinAngle, m_MaxAngle);
+            m_XRKnob.SetAngleIncrement(m_AngleIncrement);
             m_XRKnob.value = m_Value;
 
             // Exclude the "3DObjectPlacementLayers" interaction layer

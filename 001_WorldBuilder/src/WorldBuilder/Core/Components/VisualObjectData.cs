@@ -87,6 +87,7 @@ namespace WorldBuilder.Core.Components
         [JsonIgnore]
         bool m_TransformSaved = false;
 
+        [JsonIgnore]
         public MeshRenderer Renderer => m_Renderer;
         [JsonIgnore]
         public List<int[]> ExposedChildrenIndexPaths => m_ExposedChildrenIndexPaths;

@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+using Newtonsoft.Json;
+
+using TMPro;
+
+using UnityEngine;
+using UnityEngine.XR.Content.Interaction;
+using UnityEngine.XR.Interaction.Toolkit.Interactables;
+using UnityEngine.XR.Interaction.Toolkit.Interactors;
+
+using WorldBuilder.AssetManagment;
+using WorldBuilder.Core.Components;
+using WorldBuilder.Signals;
+
+using Xunit;
+
+namespace WorldBuilder.Tests
+{
+    /// <summary>
+    /// F1: the button (ButtonData with ButtonPhysics) and the XR push button.
+    /// </summary>
+    [Collection("Engine")]
+    public class ButtonTests : InteractiveTestBase
+    {
+        #region Methods
+        [Fact]
+        public void ButtonShowsItsPartsPulsesItsSignalAndIsRestored()
+        {
+            var texture = new Texture2D(20, 10);
+            var clicked = Signal<BoolSignal>();
+            var button = NewObject().AddComponent<ButtonData>();
+            button.SetText("Go");
+            button.ChangeIconPlacement(ButtonData.IconPlacement.Left);
+            button.SetImage(AddAsset(AssetTypes.Image, texture));
+            button.SetClickedSound(AddAsset(AssetTypes.Audio, AudioClip.Create("click", 4410, 1, 44100, false)));
+            button.ClickedSignalConnector.AddOutgoing(clicked.Id);
+
+            var restored = Restore(button);
+            var text = restored.GetComponentInChildren<TextMeshPro>();
+            Assert.Equal("Go", text.text);
+            Assert.Equal(new Vector2(0.25f, 0f), text.rectTransform.anchoredPosition);
+            Assert.Same(texture, Part<SpriteRenderer>(restored, "Icon").sprite.texture);
+
+            restored.InvokeTestPush(true);
+            Assert.True(clicked.Value);
+            Assert.True(restored.GetComponent<AudioSource>().isPlaying);
+            Engine.Step();
+            Assert.False(clicked.Value);
+        }
+
+        [Theory]
+        [InlineData(ButtonPhysics.PushMode.Click, true, false, false, true)]
+        [InlineData(ButtonPhysics.PushMode.Toggle, true, true, true, false)]
+        [InlineData(ButtonPhysics.PushMode.Hold, false, true, false, false)]
+        public void PushModeDecidesHowTheClickedSignalFollowsThePush(ButtonPhysics.PushMode mode, bool down,
+            bool nextFrame, bool up, bool secondDown)
+        {
+            var clicked = Signal<BoolSignal>();
+            var button = NewObject().AddComponent<ButtonData>();
+            button.ClickedSignalConnector.AddOutgoing(clicked.Id);
+            button.ChangePushMode(mode);
+
+            button.InvokeTestPush(true);
+            Assert.Equal(down, clicked.Value);
+            Engine.Step();
+            Assert.Equal(nextFrame, clicked.Value);
+            button.InvokeTestPush(false);
+            Assert.Equal(up, clicked.Value);
+            button.InvokeTestPush(true);
+            Assert.Equal(secondDown, clicked.Value);
+        }
+
+        [Fact]
+        public void DeactivatedButtonShowsItsDeactivatedColourUntilActivatedAgain()
+        {
+            var blue = new Color(0f, 0f, 1f, 1f);
+            var button = NewObject().AddComponent<ButtonData>();
+            button.ChangeDeactivatedColor(blue);
+            button.ChangeIsActive(false);
+
+            var restored = Restore(button);
+            Assert.Equal(blue, Pixel(Part<SpriteRenderer>(restored, "BottomRenderer")));
+            restored.ChangeIsActive(true);
+            Assert.Equal(restored.NormalColor, Pixel(Part<SpriteRenderer>(restored, "BottomRenderer")));
+        }
+
+        [Theory]
+        [InlineData(ButtonData.IconPlacement.Center, 0f, 0f, false)]
+        [InlineData(ButtonData.IconPlacement.Left, 0.25f, 0f, true)]
+        [InlineData(ButtonData.IconPlacement.Top, 0f, -0.25f, true)]
+        public void IconPlacementMovesOrHidesTheText(ButtonData.IconPlacement placement, float x, float y,
+            bool textShown)
+        {
+            var button = NewObject().AddComponent<ButtonData>();
+            button.SetText("Go");
+            button.SetImage(AddAsset(AssetTypes.Image, new Texture2D(20, 10)));
+            button.ChangeIconPlacement(placement);
+
+            var text = button.GetComponentInChildren<TextMeshPro>();
+            Assert.Equal(new Vector2(x, y), text.rectTransform.anchoredPosition);
+            Assert.Equal(textShown, text.GetComponent<MeshRenderer>().enabled);
+        }
+
+        [Fact]
+        public void ImageMayBeATextureFrameAndAMissingImageRemovesTheIcon()
+        {
+            var texture = new Texture2D(8, 8);
+            var button = NewObject().AddComponent<ButtonData>();
+            button.SetImage(AddAsset(AssetTypes.ImageSequence, new TextureFrame { Texture = texture }));
+            Assert.Same(texture, Part<SpriteRenderer>(button, "Icon").sprite.texture);
+
+            button.SetImage(Guid.NewGuid());
+            Assert.Null(button.ImageAssetGuid);
+            Assert.Null(Part<SpriteRenderer>(button, "Icon").sprite);
+            Assert.False(Part<SpriteRenderer>(button, "Icon").enabled);
+        }
+
+        [Fact]
+        public void DimensionsScaleTheButtonAndCounterScaleTheIconButNeverToZero()
+        {
+            var button = NewObject().AddComponent<ButtonData>();
+            button.ChangeButtonDimensions(button.ButtonDimensions, new Vector3(2f, 0.5f, 0.1f));
+            button.ChangeButtonDimensions(button.ButtonDimensions, new Vector3(0f, 1f, 1f));
+
+            Assert.Equal(new Vector3(2f, 0.5f, 0.1f), Part<Transform>(button, "Button").localScale);
+            Assert.Equal(new Vector3(0.5f, 2f, 1f), Part<Transform>(button, "Icon").localScale);
+        }
+
+        [Fact]
+        public void MeshModeUsesTheTopAndBottomModelsAndRejectsAModelOfTwoMeshes()
+        {
+            var button = NewObject().AddComponent<ButtonData>();
+            button.ChangeButtonMode(ButtonData.ButtonMode.MeshMode);
+            button.SetModelTop(AddAsset(AssetTypes.Model3d, Cube()));
+            button.SetModelBottom(AddAsset(AssetTypes.Model3d, Cube()));
+
+            var restored = Restore(button);
+            var topCollider = Part<MeshCollider>(restored, "ModelTop");
+            Assert.True(topCollider.isTrigger && topCollider.convex);
+            Assert.True(Part<Transform>(restored, "ModelBottom").gameObject.activeSelf);
+            Assert.False(Part<Transform>(restored, "BaseForeground").gameObject.activeSelf);
+
+            var twoMeshes = Cube();
+            Cube().transform.SetParent(twoMeshes.transform);
+            restored.SetModelTop(AddAsset(AssetTypes.Model3d, twoMeshes));
+            Assert.Null(restored.ModelTopAssetGuid);
+            Assert.False(Part<Transform>(restored, "ModelBottom").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void PushButtonPressesPastItsPressDistanceAndReleasesWhenTheHandLeaves()
+        {
+            (XRPushButton push, Hand hand) = NewPushButton(false);
+            int presses = 0, releases = 0;
+            push.onPress.AddListener(() => presses++);
+            push.onRelease.AddListener(() => releases++);
+
+            MoveHand(push, hand, -0.05f);
+            Assert.Equal(0.4f, push.value, 4);
+            Assert.Equal(0, presses);
+            MoveHand(push, hand, -0.2f);
+            Assert.Equal((1, 0), (presses, releases));
+            Assert.Equal(1f, push.value, 4);
+            Assert.Equal(-0.11f, push.button.localPosition.y, 4);
+            MoveHand(push, hand, 0.05f);
+            Assert.Equal((1, 1), (presses, releases));
+            Assert.Equal(0f, push.button.localPosition.y);
+        }
+
+        [Fact]
+        public void TogglePushButtonFlipsOnEachFullPress()
+        {
+            (XRPushButton push, Hand hand) = NewPushButton(true);
+
+            MoveHand(push, hand, -0.2f);
+            MoveHand(push, hand, 0.05f);
+            Assert.True(push.toggleValue);
+            Assert.Equal(-0.1f, push.button.localPosition.y, 4);
+            MoveHand(push, hand, -0.2f);
+            Assert.False(push.toggleValue);
+        }
+
+        [Fact]
+        public void NeitherARayNorAHandComingFromBelowPressesThePushButton()
+        {
+            (XRPushButton push, Hand hand) = NewPushButton(false);
+            int presses = 0, hovers = 0;
+            push.onPress.AddListener(() => presses++);
+            push.hoverEntered.AddListener(_ => hovers++);
+            push.HoverEnter(NewObject("Ray").AddComponent<XRRayInteractor>());
+            Assert.Equal(0, hovers);
+
+            push.HoverExit(hand);
+            hand.Attach.position = push.transform.position + new Vector3(0f, -0.05f, 0f);
+            push.HoverEnter(hand);
+            MoveHand(push, hand, -0.05f);
+            MoveHand(push, hand, -0.2f);
+            Assert.Equal(0, presses);
+        }
+
+        private (XRPushButton, Hand) NewPushButton(bool toggle)
+        {
+            var go = NewObject("PushButton");
+            go.transform.position = new Vector3(1f, 1f, 1f);
+            var cap = new GameObject("Cap");
+            cap.transform.SetParent(go.transform, false);
+            var push = go.AddComponent<XRPushButton>();
+            push.button = cap.transform;
+            // The toggle flag is serialized scene data (no setter), as a prefab would give it.
+            typeof(XRPushButton).GetField("m_ToggleButton", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(push, toggle);
+            Engine.Step();
+            var hand = new Hand { Attach = NewObject("Hand").transform };
+            hand.Attach.position = go.transform.position + new Vector3(0f, 0.05f, 0f);
+            push.HoverEnter(hand);
+            Engine.Step();
+            return (push, hand);
+        }
+
+        private static void MoveHand(XRPushButton push, Hand hand, float height)
+        {
+            hand.Attach.position = push.transform.position + new Vector3(0f, height, 0f);
+            Engine.Step();
+        }
+
+        private static Color Pixel(SpriteRenderer renderer)
+        {
+            return renderer.sprite.texture.GetPixels()[0];
+        }
+
+        private GameObject Cube()
+        {
+            var cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            cube.transform.position = new Vector3(0f, -50f, 0f);
+            Track(cube);
+            return cube;
+        }
+        #endregion
+
+        /// <summary>
+        /// A hand whose attach transform the test moves.
+        /// </summary>
+        private sealed class Hand : IXRHoverInteractor
+        {
+            public Transform Attach;
+
+            public Transform GetAttachTransform(IXRInteractable interactable) => Attach;
+        }
+    }
+
+    /// <summary>
+    /// Shared set-up of the interactive object tests (F1-F6): the started builder, asset objects and signals put in
+    /// by the test, saving and restoring a component as the builder does, and removal of what a test made.
+    /// </summary>
+    public abstract class InteractiveTestBase : IDisposable
+    {
+        #region Methods
+        protected InteractiveTestBase()
+        {
+            Assert.NotNull(Builder.Provider);
+        }
+
+        /// <summary>
+        /// A new GameObject (removed after the test) with empty children of the given names.
+        /// </summary>
+        protected GameObject NewObject(string name = "Object", params string[] children)
+        {
+            var go = Track(new GameObject(name));
+            foreach (var child in children)
+                new GameObject(child).transform.SetParent(go.transform, false);
+            return go;
+        }
+
+        protected GameObject Track(GameObject go)
+        {
+            m_Objects.Add(go);
+            return go;
+        }
+
+        /// <summary>
+        /// Puts an asset holding the given object into the asset database.
+        /// </summary>
+        protected Guid AddAsset(AssetTypes type, object assetObject)
+        {
+            var metaData = new AssetMetaData();
+            metaData.ChangeValues(Guid.NewGuid(), type, type.ToString(), "", null);
+            var asset = new Asset(metaData);
+            asset.SetAssetObject(assetObject);
+            AssetDatabase.Instance.AddAsset(asset);
+            m_Assets.Add(asset);
+            return metaData.Id;
+        }
+
+        /// <summary>
+        /// A new signal in the signals manager.
+        /// </summary>
+        protected T Signal<T>() where T : SignalBase, new()
+        {
+            var signal = new T();
+            SignalsManager.Instance.Add(signal);
+            m_Signals.Add(signal);
+            return signal;
+        }
+
+        /// <summary>
+        /// Saves the component and restores it on a fresh component, then runs one frame.
+        /// </summary>
+        protected T Restore<T>(T saved, GameObject target = null) where T : DataComponentBase
+        {
+            return Load<T>(JsonConvert.SerializeObject(saved), target);
+        }
+
+        /// <summary>
+        /// As the builder loads a component: added, populated from its JSON, AfterDeserialization; then one frame.
+        /// </summary>
+        protected T Load<T>(string json, GameObject target = null) where T : DataComponentBase
+        {
+            var restored = (target ?? NewObject()).AddComponent<T>();
+            JsonConvert.PopulateObject(json, restored);
+            restored.AfterDeserialization();
+            Engine.Step();
+            return restored;
+        }
+
+        /// <summary>
+        /// The component T on the descendant (or the object itself) of the given name.
+        /// </summary>
+        protected static T Part<T>(Component root, string name) where T : Component
+        {
+            return root.GetComponentsInChildren<T>(true).First(part => part.gameObject.name == name);
+        }
+
+        public void Dispose()
+        {
+            foreach (var go in m_Objects)
+                UnityEngine.Object.Destroy(go);
+            foreach (var asset in m_Assets)
+                AssetDatabase.Instance.RemoveAsset(asset);
+            foreach (var signal in m_Signals)
+                SignalsManager.Instance.Delete(signal);
+            Engine.Step();
+        }
+        #endregion
+
+        #region Fields
+        private readonly List<GameObject> m_Objects = new List<GameObject>();
+        private readonly List<Asset> m_Assets = new List<Asset>();
+        private readonly List<SignalBase> m_Signals = new List<SignalBase>();
+        #endregion
+    }
+}

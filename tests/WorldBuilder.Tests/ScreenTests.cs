@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using UnityEngine;
+
+using WorldBuilder.AssetManagment;
+using WorldBuilder.Core.Components;
+using WorldBuilder.Plugins.Serialization;
+using WorldBuilder.Signals;
+
+using Xunit;
+
+namespace WorldBuilder.Tests
+{
+    /// <summary>
+    /// F3-F5: the screen and image screen, the image collection screen and the video screen.
+    /// </summary>
+    [Collection("Engine")]
+    public class ScreenTests : InteractiveTestBase
+    {
+        #region Methods
+        [Fact]
+        public void ImageScreenShowsItsImageAtTheImagesAspectAndIsRestored()
+        {
+            var texture = new Texture2D(200, 100);
+            var screen = NewObject().AddComponent<ImageScreenData>();
+            Assert.Equal(new Vector3(1.6f, 0.9f, 0f), Corner(screen));
+
+            screen.SetImage(AddAsset(AssetTypes.Image, texture));
+            Engine.Step();
+            Assert.Equal(0.8f, Corner(screen).y, 4);
+            Assert.Equal(new Vector3(1.6f, 0.8f, 0.01f), screen.GetComponent<BoxCollider>().size);
+
+            var restored = Restore(screen);
+            Assert.Same(texture, restored.GetComponent<MeshRenderer>().material.mainTexture);
+            Assert.Equal(0.8f, Corner(restored).y, 4);
+        }
+
+        [Theory]
+        [InlineData(ScreenData.ScreenTypes.FixedWidth, 2f, 1.125f, 1f)]
+        [InlineData(ScreenData.ScreenTypes.FixedHeight, 1.7778f, 1f, 1f)]
+        [InlineData(ScreenData.ScreenTypes.FixedWidthAndFixedHeight, 2f, 1f, 1.125f)]
+        public void ScreenTypeDecidesWhichSideFollowsTheContentRatio(ScreenData.ScreenTypes type, float width,
+            float height, float textureScaleX)
+        {
+            var screen = NewObject().AddComponent<ScreenData>();
+            screen.ChangeScreenType(type);
+            screen.ChangeWidth(2f);
+            screen.ChangeHeight(1f);
+
+            Assert.Equal(width, Corner(screen).x, 3);
+            Assert.Equal(height, Corner(screen).y, 3);
+            Assert.Equal(textureScaleX, screen.GetComponent<MeshRenderer>().material.mainTextureScale.x, 3);
+        }
+
+        [Theory]
+        [InlineData(ScreenDataTypes.SolidAndTeleport, true, false, false)]
+        [InlineData(ScreenDataTypes.Grabbable, true, true, false)]
+        [InlineData(ScreenDataTypes.Grabbable, false, true, true)]
+        public void GrabbableScreenLoadedFromTheHopperGetsABodyAndConvexColliders(ScreenDataTypes type, bool gravity,
+            bool body, bool kinematic)
+        {
+            var screen = NewObject().AddComponent<ScreenData>();
+            screen.ChangeScreenDataType(type);
+            screen.SetGravity(gravity);
+            var target = NewObject("Screen", "Frame");
+            var frame = target.transform.GetChild(0).gameObject.AddComponent<MeshCollider>();
+            frame.sharedMesh = new Mesh();
+
+            ScreenData restored;
+            DataComponentBase.SetLoadShallowAssets(true);
+            DataComponentBase.SetShallowAssets(new Dictionary<string, ShallowAsset>());
+            try
+            {
+                restored = Restore(screen, target);
+            }
+            finally
+            {
+                DataComponentBase.SetLoadShallowAssets(false);
+                DataComponentBase.SetShallowAssets(null);
+            }
+            var rigidbody = restored.GetComponent<Rigidbody>();
+            Assert.Equal(body, rigidbody != null);
+            Assert.Equal(kinematic, rigidbody != null && rigidbody.isKinematic);
+            Assert.Equal(body, frame.convex);
+        }
+
+        [Fact]
+        public void ImageCollectionStepsThroughItsFramesBySignalsAndAutoplay()
+        {
+            List<TextureFrame> frames = Frames();
+            var next = Signal<BoolSignal>();
+            var previous = Signal<BoolSignal>();
+            var autoPlay = Signal<BoolSignal>();
+            var screen = NewObject().AddComponent<ImageCollectionScreenData>();
+            screen.NextImageSignalConnector.AddIncoming(next.Id);
+            screen.PreviousImageSignalConnector.AddIncoming(previous.Id);
+            screen.AutoPlaySignalConnector.AddIncoming(autoPlay.Id);
+            screen.SetAutoPlay(false);
+            screen.ChangeDisplayInterval(2f);
+            screen.SetAsset(AddAsset(AssetTypes.ImageSequence, frames));
+
+            var restored = Restore(screen);
+            Assert.Same(frames[0].Texture, Shown(restored));
+            next.ChangeValue(true);
+            Assert.Same(frames[1].Texture, Shown(restored));
+            Assert.Equal(1.6f, Corner(restored).y, 4);
+            previous.ChangeValue(true);
+            previous.ChangeValue(true);
+            Assert.Same(frames[0].Texture, Shown(restored));
+
+            autoPlay.ChangeValue(true);
+            Engine.Step(1f);
+            Assert.Same(frames[0].Texture, Shown(restored));
+            Engine.Step(1.5f);
+            Assert.Same(frames[1].Texture, Shown(restored));
+        }
+
+        [Theory]
+        [InlineData(true, true, 0)]
+        [InlineData(false, true, 2)]
+        [InlineData(true, false, 2)]
+        public void NextImageWrapsAroundOnlyWhenAutoplayingAndLooping(bool autoPlay, bool looping, int last)
+        {
+            List<TextureFrame> frames = Frames();
+            var screen = NewObject().AddComponent<ImageCollectionScreenData>();
+            screen.SetAutoPlay(autoPlay);
+            screen.ChangeIsLooping(looping);
+            screen.SetAsset(AddAsset(AssetTypes.ImageSequence, frames));
+
+            for (int i = 0; i < 3; i++)
+                screen.NextImage();
+            Assert.Same(frames[last].Texture, Shown(screen));
+        }
+
+        [Fact]
+        public void VideoScreenPlaysItsAssetThroughSignalsAndItsIndicatorFollowsTheFrame()
+        {
+            var play = Signal<BoolSignal>();
+            var pause = Signal<BoolSignal>();
+            var stop = Signal<BoolSignal>();
+            var isPlaying = Signal<BoolSignal>();
+            var screen = NewVideoObject().AddComponent<VideoScreenData>();
+            screen.PlaySignalConnector.AddIncoming(play.Id);
+            screen.PauseSignalConnector.AddIncoming(pause.Id);
+            screen.StopSignalConnector.AddIncoming(stop.Id);
+            screen.IsPlayingSignalConnector.AddOutgoing(isPlaying.Id);
+            screen.SetAsset(AddAsset(AssetTypes.Video, VideoPath));
+
+            var restored = Restore(screen, NewVideoObject());
+            Assert.Equal(0.8f, restored.Height, 4);
+            var indicator = Part<Transform>(restored, "TimeIndicator");
+            play.ChangeValue(true);
+            Engine.Step(0.5f);
+            Assert.True(isPlaying.Value);
+            Engine.Step(0f);
+            Assert.Equal(0.8f, indicator.position.x, 4);
+
+            pause.ChangeValue(true);
+            Engine.Step();
+            Assert.False(isPlaying.Value);
+            Assert.Equal(0.8f, indicator.position.x, 4);
+            stop.ChangeValue(true);
+            Assert.Equal(0.016f, indicator.position.x, 4);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void VideoEndStopsThePlayerUnlessItLoops(bool looping)
+        {
+            var isPlaying = Signal<BoolSignal>();
+            var screen = NewVideoObject().AddComponent<VideoScreenData>();
+            screen.IsPlayingSignalConnector.AddOutgoing(isPlaying.Id);
+            screen.ChangeIsLooping(looping);
+            screen.ChangePlayOnStart(true);
+            screen.SetAsset(AddAsset(AssetTypes.Video, VideoPath));
+
+            Engine.Step(0.6f);
+            Assert.True(isPlaying.Value);
+            Engine.Step(0.6f);
+            Engine.Step(0f);
+            Assert.Equal(looping, screen.IsPlaying);
+            Assert.Equal(looping, isPlaying.Value);
+        }
+
+        [Fact]
+        public void SetUrlSignalReachesThePlayerOnlyInUrlModeAndPlayStopFollowsItsSignal()
+        {
+            var url = Signal<StringSignal>();
+            var playStop = Signal<BoolSignal>();
+            var screen = NewVideoObject().AddComponent<VideoScreenData>();
+            screen.SetUrlSignalConnector.AddIncoming(url.Id);
+            screen.PlayStopSignalConnector.AddIncoming(playStop.Id);
+
+            var restored = Restore(screen, NewVideoObject());
+            url.ChangeValue(VideoPath);
+            Assert.Null(restored.VideoUrl);
+            restored.ChangeVideoSource(VideoScreenData.VideoScreenTypes.Url);
+            url.ChangeValue(VideoPath);
+            Assert.Equal(new Uri(VideoPath).ToString(), restored.VideoUrl);
+            Engine.Step();
+            Assert.Equal(0.8f, restored.Height, 4);
+
+            playStop.ChangeValue(true);
+            Assert.True(restored.IsPlaying);
+            playStop.ChangeValue(false);
+            Assert.False(restored.IsPlaying);
+        }
+
+        private GameObject NewVideoObject()
+        {
+            return NewObject("VideoScreen", "Timeline", "TimeIndicator");
+        }
+
+        /// <summary>
+        /// Three frames, the middle one square.
+        /// </summary>
+        private static List<TextureFrame> Frames()
+        {
+            return new List<TextureFrame>
+            {
+                new TextureFrame { Texture = new Texture2D(160, 90) },
+                new TextureFrame { Texture = new Texture2D(100, 100) },
+                new TextureFrame { Texture = new Texture2D(160, 90) }
+            };
+        }
+
+        private static Texture Shown(ScreenData screen)
+        {
+            return screen.GetComponent<MeshRenderer>().material.mainTexture;
+        }
+
+        /// <summary>
+        /// The screen mesh's top right corner (width, height).
+        /// </summary>
+        private static Vector3 Corner(ScreenData screen)
+        {
+            return screen.GetComponent<MeshFilter>().sharedMesh.vertices[3];
+        }
+        #endregion
+
+        #region Fields
+        /// <summary>
+        /// A 32x16 video of 10 frames at 10 frames per second.
+        /// </summary>
+        private static readonly string VideoPath = Path.Combine(AppContext.BaseDirectory, "Data", "Tiny.mp4");
+        #endregion
+    }
+}
