@@ -68,8 +68,8 @@ namespace GLTFast
         }
 
         /// <summary>
-        /// One mesh from all primitives (x mirrored, winding reversed, v flipped) and the first primitive's
-        /// material colour.
+        /// One mesh from all triangle primitives (x mirrored, winding reversed, v flipped) and the first
+        /// primitive's material colour.
         /// </summary>
         private static (Mesh, Material[]) ReadMesh(Gltf.Mesh source)
         {
@@ -79,6 +79,8 @@ namespace GLTFast
             var triangles = new List<int>();
             foreach (var primitive in source.Primitives)
             {
+                // Points and lines have no triangles to draw.
+                if (primitive.DrawPrimitiveType < Gltf.PrimitiveType.TRIANGLES) continue;
                 int offset = vertices.Count;
                 var positions = primitive.GetVertexAccessor("POSITION")?.AsVector3Array();
                 if (positions == null) continue;

@@ -7,8 +7,9 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A10: localized text tables.
+    /// A10: localized text tables. In the engine collection: TextData parses through one shared temp file.
     /// </summary>
+    [Collection("Engine")]
     public class TextDataTests
     {
         #region Methods

@@ -87,7 +87,7 @@ namespace UnityEngine.Video
         public bool isLooping { get; set; }
 
         /// <summary>
-        /// True between Play and Pause/Stop.
+        /// True between Play and Pause/Stop or the end of a non-looping video.
         /// </summary>
         public bool isPlaying => m_IsPlaying;
 
@@ -105,7 +105,7 @@ namespace UnityEngine.Video
         }
 
         /// <summary>
-        /// Index of the current frame; -1 while the video is not prepared.
+        /// Index of the current frame; -1 while stopped or while the frame count is unknown.
         /// </summary>
         public long frame => m_Frame;
 
@@ -210,7 +210,7 @@ namespace UnityEngine.Video
                 player.m_Time += Time.deltaTime;
                 if (player.m_Duration > 0 && player.m_Time >= player.m_Duration)
                 {
-                    if (false)
+                    if (player.isLooping)
                         player.m_Time %= player.m_Duration;
                     else
                     {

@@ -35,9 +35,9 @@ namespace WorldBuilder.AssetManagment
                 if (ending == ".pdf")
                 {
                     yield return assetImporter.CreateTempPDFImages(m_AssetFilePaths[0], (result) => imagePaths = result);
-                    // An empty or failed conversion ends the process with no bundle written. For
-                    // slides, the error is reported through HandleProcessOutput.
-                    if (imagePaths == null || imagePaths.Count == 0) yield break;
+                    // An empty or failed conversion ends the process as failed with no bundle
+                    // written. For slides, the error is reported through HandleProcessOutput.
+                    if (imagePaths == null || imagePaths.Count == 0) { m_Status = ProcessStatus.Failed; yield break; }
                 }
                 else if (ending == ".ppt" || ending == ".pptx")
                 {
@@ -46,7 +46,7 @@ namespace WorldBuilder.AssetManagment
                         imagePaths = result;
                         HandleProcessOutput(imagePaths, processOutput, Path.GetFileName(m_AssetFilePaths[0]));
                     });
-                    if (imagePaths == null || imagePaths.Count == 0) yield break;
+                    if (imagePaths == null || imagePaths.Count == 0) { m_Status = ProcessStatus.Failed; yield break; }
                 }
                 else if (AssetTypeUtilities.GetAssetTypeByFileEnding(ending) == AssetTypes.Image)
                 {
@@ -56,20 +56,20 @@ namespace WorldBuilder.AssetManagment
                 else
                 {
                     Debug.LogError(" File Ending " + ending + " not supported. ");
-                    yield break;
+                    m_Status = ProcessStatus.Failed; yield break;
                 }
                 ChangeProgress(0.33f);
                 yield return null;
                 AssetFileHelper.Create(m_DestinationPath, imagePaths.ToArray());
                 ChangeProgress(0.66f);
                 yield return null;
-                // This deletes every packed path, so the single-image case deletes the user's
-                // original file, not a temporary copy.
-                foreach (var path in imagePaths) File.Delete(path);
+                // Only the temporary page images are deleted; a single plain image is the user's
+                // own file and is kept.
+                if (imagePaths != m_AssetFilePaths) foreach (var path in imagePaths) File.Delete(path);
             }
             else
             {
-                // The first file that is not an image aborts the whole import before anything is
+                // The first file that is not an image fails the whole import before anything is
                 // written. With an empty list, imagePaths stays null and ToArray throws.
                 foreach(string file in m_AssetFilePaths)
                 {
@@ -77,7 +77,7 @@ namespace WorldBuilder.AssetManagment
                     if (AssetTypeUtilities.GetAssetTypeByFileEnding(ending) != AssetTypes.Image)
                     {
                         Debug.LogError("All Files selected for import must be image files. One has the wrong file ending " + ending);
-                        yield break;
+                        m_Status = ProcessStatus.Failed; yield break;
                     }
                     else imagePaths = m_AssetFilePaths;
                 }

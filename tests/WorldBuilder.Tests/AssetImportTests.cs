@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading;
+
+using UnityEngine;
+using UnityEngine.UIElements;
+
+using WorldBuilder.AssetManagment;
+using WorldBuilder.UI;
+
+using Xunit;
+
+namespace WorldBuilder.Tests
+{
+    /// <summary>
+    /// D1-D2: files and documents imported into asset bundles.
+    /// </summary>
+    [Collection("Engine")]
+    public class AssetImportTests : IDisposable
+    {
+        #region Methods
+        public void Dispose()
+        {
+            Directory.Delete(m_Folder, true);
+        }
+
+        [Theory]
+        [InlineData(AssetTypes.Image, "photo.png")]
+        [InlineData(AssetTypes.Audio, "tone.mp3")]
+        public void ASingleFileBecomesABundleHoldingIt(AssetTypes type, string file)
+        {
+            string path = Write(file);
+
+            Guid? imported = Import(type, path);
+
+            Assert.Equal(m_Id, imported);
+            Assert.Equal(new[] { file }, Entries());
+            Assert.Equal(File.ReadAllBytes(path), AssetFileHelper.GetDataFromZipFile(Bundle, file));
+        }
+
+        [Fact]
+        public void AVideoIsReadIntoTheBundle()
+        {
+            string path = Write("clip.mp4");
+
+            Guid? imported = Import(AssetTypes.Video, new Uri(path).AbsoluteUri);
+
+            Assert.Equal(m_Id, imported);
+            Assert.Equal(File.ReadAllBytes(path), AssetFileHelper.GetDataFromZipFile(Bundle, "clip.mp4"));
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(3)]
+        public void ImagesBecomeOneImageSequenceBundleAndAreKept(int count)
+        {
+            string[] images = Enumerable.Range(1, count).Select(i => Write($"frame{i}.png")).ToArray();
+
+            Guid? imported = Import(AssetTypes.ImageSequence, images);
+
+            Assert.Equal(m_Id, imported);
+            Assert.Equal(images.Select(Path.GetFileName), Entries());
+            Assert.All(images, image => Assert.True(File.Exists(image)));
+        }
+
+        [Theory]
+        [InlineData("doc.pdf")]
+        [InlineData("deck.pptx")]
+        public void ADocumentBecomesABundleOfItsPageImagesAndTheTemporaryImagesGo(string file)
+        {
+            string[] before = Directory.GetDirectories(Path.GetTempPath(), "WorldBuilder*");
+
+            Guid? imported = Import(AssetTypes.ImageSequence, MakeDocument(file));
+
+            Assert.Equal(m_Id, imported);
+            string name = Path.GetFileNameWithoutExtension(file);
+            Assert.Equal(new[] { name + "_001.png", name + "_002.png" }, Entries());
+            var page = new Texture2D(2, 2);
+            Assert.True(page.LoadImage(AssetFileHelper.GetDataFromZipFile(Bundle, name + "_002.png")));
+            Assert.True(page.width > page.height);
+            foreach (string folder in Directory.GetDirectories(Path.GetTempPath(), "WorldBuilder*").Except(before))
+            {
+                Assert.Empty(Directory.GetFiles(folder));
+                Directory.Delete(folder);
+            }
+        }
+
+        [Theory]
+        [InlineData(AssetTypes.Video, "a.mp4|b.mp4", "Importing of many video assets at once not supported", null)]
+        [InlineData(AssetTypes.Video, "missing.mp4", "Could not read video", "Failed to save local copy of video")]
+        [InlineData(AssetTypes.ImageSequence, "a.png|notes.txt", "must be image files", "Failed to load image sequence")]
+        [InlineData(AssetTypes.ImageSequence, "broken.pdf", "could not be rendered", "Failed to load image sequence")]
+        [InlineData(AssetTypes.ImageSequence, "broken.pptx", null, "Failed to load image sequence")]
+        public void AFailedImportReportsAndWritesNoBundle(AssetTypes type, string files, string logged, string handled)
+        {
+            string[] paths = files.Split('|').Select(file => file == "missing.mp4" ? Path.Combine(m_Folder, file) : Write(file)).ToArray();
+            Guid? imported = null;
+            string error = null;
+
+            string log = AssetRecordsTests.CaptureLog(() =>
+            {
+                AssetImportHandler.ImportAsset(Builder.Provider, type, Bundle, paths.ToList(), m_Id, id => imported = id, message => error = message);
+                Pace(() => handled == null || error != null || imported != null);
+            });
+
+            Assert.Contains(logged ?? "", log);
+            Assert.Equal(handled, error);
+            Assert.Null(imported);
+            Assert.False(File.Exists(Bundle));
+            if (files.EndsWith(".pptx"))
+                ClosePopupNaming("broken.pptx");
+        }
+
+        [Fact]
+        public void TempFilesPassImagesTurnPdfPagesAndSkipOtherFiles()
+        {
+            string first = Write("a.png"), pdf = MakeDocument("doc.pdf"), notes = Write("notes.txt"), last = Write("b.jpg");
+            var process = new CreateTempFilesForImageSequenceProcess(Builder.Provider, new List<string> { first, pdf, notes, last });
+
+            Builder.Run(process);
+
+            Assert.Equal(4, process.Result.Count);
+            Assert.Equal((first, last), (process.Result[0], process.Result[3]));
+            Assert.Equal(new[] { "doc_001.png", "doc_002.png" }, process.Result.Skip(1).Take(2).Select(Path.GetFileName));
+            Assert.False(File.Exists(pdf));
+            Assert.True(File.Exists(notes));
+            Directory.Delete(Path.GetDirectoryName(process.Result[1]), true);
+        }
+
+        [Fact]
+        public void BundleFromPathsHoldsTheFilesAndDeletesThem()
+        {
+            string[] files = { Write("a.png"), Write("b.txt") };
+
+            Builder.Run(new CreateWBBFileFromPathsProcess(Bundle, files.ToList()));
+
+            Assert.Equal(new[] { "a.png", "b.txt" }, Entries());
+            Assert.All(files, file => Assert.False(File.Exists(file)));
+        }
+
+        /// <summary>
+        /// Imports the paths and waits for the import callback; the id it got, or null.
+        /// </summary>
+        private Guid? Import(AssetTypes type, params string[] paths)
+        {
+            Guid? imported = null;
+            AssetImportHandler.ImportAsset(Builder.Provider, type, Bundle, paths.ToList(), m_Id, id => imported = id, Assert.Fail);
+            Pace(() => imported != null);
+            return imported;
+        }
+
+        /// <summary>
+        /// Steps the frame loop until done, pacing the frames since LibreOffice takes seconds.
+        /// </summary>
+        private static void Pace(Func<bool> done)
+        {
+            for (int frame = 0; frame < 6000 && !done(); frame++)
+            {
+                Engine.Step();
+                Thread.Sleep(10);
+            }
+            Assert.True(done());
+        }
+
+        private static void ClosePopupNaming(string file)
+        {
+            VisualElement popup = ((PopupSystem)Builder.Provider.PopupSystem).CurrentPopup;
+            Assert.Contains(file, popup.Q<Label>("text").text);
+            popup.Q<Button>().Click();
+        }
+
+        private string[] Entries()
+        {
+            using (ZipArchive archive = ZipFile.OpenRead(Bundle))
+                return archive.Entries.Select(entry => entry.Name).ToArray();
+        }
+
+        private string Write(string file)
+        {
+            string path = Path.Combine(m_Folder, file);
+            File.WriteAllText(path, "content of " + file);
+            return path;
+        }
+
+        /// <summary>
+        /// A two-page PDF (portrait, then landscape), or a two-slide deck LibreOffice saves as PPTX.
+        /// </summary>
+        private string MakeDocument(string file)
+        {
+            string path = Path.Combine(m_Folder, file);
+            if (file.EndsWith(".pdf"))
+            {
+                File.WriteAllText(path, TWO_PAGE_PDF, Encoding.ASCII);
+                return path;
+            }
+            string flat = Path.ChangeExtension(path, ".fodp");
+            File.WriteAllText(flat, TWO_SLIDE_PRESENTATION);
+            var info = new ProcessStartInfo("soffice") { RedirectStandardOutput = true };
+            info.ArgumentList.Add("-env:UserInstallation=" + new Uri(Path.Combine(m_Folder, "profile")).AbsoluteUri);
+            foreach (string argument in new[] { "--headless", "--convert-to", "pptx", "--outdir", m_Folder, flat })
+                info.ArgumentList.Add(argument);
+            using (var soffice = System.Diagnostics.Process.Start(info))
+            {
+                soffice.StandardOutput.ReadToEnd();
+                soffice.WaitForExit();
+            }
+            return path;
+        }
+        #endregion
+
+        #region Fields
+        private const string TWO_PAGE_PDF = "%PDF-1.4\n1 0 obj<</Type/Catalog/Pages 2 0 R>>endobj\n" +
+            "2 0 obj<</Type/Pages/Kids[3 0 R 4 0 R]/Count 2>>endobj\n" +
+            "3 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 200]>>endobj\n" +
+            "4 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 300 100]>>endobj\ntrailer<</Root 1 0 R>>\n%%EOF";
+
+        private const string TWO_SLIDE_PRESENTATION = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
+            "<office:document xmlns:office=\"urn:oasis:names:tc:opendocument:xmlns:office:1.0\" " +
+            "xmlns:draw=\"urn:oasis:names:tc:opendocument:xmlns:drawing:1.0\" office:version=\"1.2\" " +
+            "office:mimetype=\"application/vnd.oasis.opendocument.presentation\"><office:body><office:presentation>" +
+            "<draw:page draw:name=\"A\"/><draw:page draw:name=\"B\"/></office:presentation></office:body></office:document>";
+
+        private readonly string m_Folder = Directory.CreateTempSubdirectory("AssetImportTests").FullName;
+        private readonly Guid m_Id = Guid.NewGuid();
+        private string Bundle => AssetFileHelper.GenerateAssetFilePath(m_Folder, m_Id);
+        #endregion
+    }
+}
