@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 
 using Daltavio.Processes;
 using UnityEngine;
@@ -104,6 +108,50 @@ namespace WorldBuilder.Tests
             Assert.Equal("Hallo Ada", localization.Localize("GREETING", parameters));
             Assert.Equal("Hallo Ada", localization.Localize("Demo", "GREETING", parameters));
             Assert.Equal("Bye", label.text);
+        }
+
+        [Fact]
+        public void SetupStartsAfterTheSetupOfItsDependenciesHasFinished()
+        {
+            const string source = @"using System; using System.Collections; using System.Collections.Generic;
+namespace Order
+{
+    public static class Log { public static List<string> Entries = new List<string>(); }
+    public class Step : Daltavio.Processes.Process
+    {
+        public Step(string name) : base(name) { }
+        protected override IEnumerator ProcessFunc()
+        {
+            Log.Entries.Add(Name + "" start"");
+            for (int i = 0; i < 3; i++) yield return null;
+            Log.Entries.Add(Name + "" end"");
+        }
+    }
+    public class First : WorldBuilder.Plugins.PluginBase
+    {
+        public override void CreateSetupProcess() { m_SetupProcess = new Step(""First""); }
+    }
+    public class Second : WorldBuilder.Plugins.PluginBase
+    {
+        public override Type[] SetupProcessDependencies => new[] { typeof(First) };
+        public override void CreateSetupProcess() { m_SetupProcess = new Step(""Second""); }
+    }
+}";
+            var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
+                .Append(typeof(PluginBase).Assembly.Location).Append(typeof(Process).Assembly.Location)
+                .Distinct().Select(path => MetadataReference.CreateFromFile(path));
+            var compilation = CSharpCompilation.Create("Order", new[] { CSharpSyntaxTree.ParseText(source) }, references,
+                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
+            string library = Path.Combine(m_Folder, "Plugins", "Order", "Order.dll");
+            Directory.CreateDirectory(Path.GetDirectoryName(library));
+            var emitted = compilation.Emit(library);
+            Assert.True(emitted.Success, string.Join("\n", emitted.Diagnostics));
+
+            List<PluginBase> plugins = PluginLoader.LoadPlugins(Builder.Provider, Path.Combine(m_Folder, "Plugins"));
+            Builder.StepUntil(() => plugins.Count == 2 && plugins.TrueForAll(p => p.SetupProcess.IsFinished()));
+
+            var entries = (List<string>)plugins[0].Assembly.GetType("Order.Log").GetField("Entries").GetValue(null);
+            Assert.Equal(new[] { "First start", "First end", "Second start", "Second end" }, entries);
         }
         #endregion
 
