@@ -17,15 +17,16 @@ namespace WorldBuilder.Tests
     {
         #region Methods
         [Theory]
-        [InlineData(AssetTypes.Model3d, true, false, false, true, false)]
-        [InlineData(AssetTypes.Script, false, false, false, true, true)]
-        [InlineData(AssetTypes.Button, false, true, false, true, true)]
-        [InlineData(AssetTypes.Environment, false, true, false, false, true)]
-        [InlineData(AssetTypes.Scene, false, false, false, false, false)]
-        public void PlacingApplyingAndSlotRulesPerType(AssetTypes type, bool placed, bool applied, bool slot, bool fixedSlot, bool dynamicSlot)
+        [InlineData(AssetTypes.Model3d, true, false, true, false)]
+        [InlineData(AssetTypes.Script, false, false, true, true)]
+        [InlineData(AssetTypes.Button, false, true, true, true)]
+        [InlineData(AssetTypes.Environment, false, true, false, true)]
+        [InlineData(AssetTypes.Scene, false, false, false, false)]
+        public void PlacingApplyingAndSlotRulesPerType(AssetTypes type, bool placed, bool applied, bool fixedSlot, bool dynamicSlot)
         {
             Assert.Equal(placed, AssetTypeUtilities.CanBePlaced(type));
             Assert.Equal(applied, AssetTypeUtilities.CanBeApplied(type));
+            // CanBeInASlot checks Placable, as CanBePlaced does.
             Assert.Equal(placed, AssetTypeUtilities.CanBeInASlot(type));
             Assert.Equal(fixedSlot, AssetTypeUtilities.CanBeInAFixedSlot(type));
             Assert.Equal(dynamicSlot, AssetTypeUtilities.CanBeInADynamicSlot(type));
