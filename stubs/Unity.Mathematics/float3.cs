@@ -36,8 +36,6 @@ namespace Unity.Mathematics
 
         public static implicit operator float3(UnityEngine.Vector3 v) => new float3(v.x, v.y, v.z);
         public static implicit operator UnityEngine.Vector3(float3 v) => new UnityEngine.Vector3(v.x, v.y, v.z);
-        public static bool operator ==(float3 a, float3 b) => a.Equals(b);
-        public static bool operator !=(float3 a, float3 b) => !a.Equals(b);
 
         /// <summary>Exact component equality.</summary>
         public bool Equals(float3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);

@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Text;
-using System.Threading;
 
 using UnityEngine;
-using UnityEngine.UIElements;
 
 using WorldBuilder.AssetManagment;
-using WorldBuilder.UI;
 
 using Xunit;
 
@@ -75,7 +70,7 @@ namespace WorldBuilder.Tests
         {
             string[] before = Directory.GetDirectories(Path.GetTempPath(), "WorldBuilder*");
 
-            Guid? imported = Import(AssetTypes.ImageSequence, MakeDocument(file));
+            Guid? imported = Import(AssetTypes.ImageSequence, TestMedia.MakeDocument(m_Folder, file));
 
             Assert.Equal(m_Id, imported);
             string name = Path.GetFileNameWithoutExtension(file);
@@ -102,10 +97,10 @@ namespace WorldBuilder.Tests
             Guid? imported = null;
             string error = null;
 
-            string log = AssetRecordsTests.CaptureLog(() =>
+            string log = Builder.CaptureLog(() =>
             {
                 AssetImportHandler.ImportAsset(Builder.Provider, type, Bundle, paths.ToList(), m_Id, id => imported = id, message => error = message);
-                Pace(() => handled == null || error != null || imported != null);
+                TestMedia.Pace(() => handled == null || error != null || imported != null);
             });
 
             Assert.Contains(logged ?? "", log);
@@ -113,13 +108,13 @@ namespace WorldBuilder.Tests
             Assert.Null(imported);
             Assert.False(File.Exists(Bundle));
             if (files.EndsWith(".pptx"))
-                ClosePopupNaming("broken.pptx");
+                TestMedia.ClosePopupNaming("broken.pptx");
         }
 
         [Fact]
         public void TempFilesPassImagesTurnPdfPagesAndSkipOtherFiles()
         {
-            string first = Write("a.png"), pdf = MakeDocument("doc.pdf"), notes = Write("notes.txt"), last = Write("b.jpg");
+            string first = Write("a.png"), pdf = TestMedia.MakeDocument(m_Folder, "doc.pdf"), notes = Write("notes.txt"), last = Write("b.jpg");
             var process = new CreateTempFilesForImageSequenceProcess(Builder.Provider, new List<string> { first, pdf, notes, last });
 
             Builder.Run(process);
@@ -150,28 +145,8 @@ namespace WorldBuilder.Tests
         {
             Guid? imported = null;
             AssetImportHandler.ImportAsset(Builder.Provider, type, Bundle, paths.ToList(), m_Id, id => imported = id, Assert.Fail);
-            Pace(() => imported != null);
+            TestMedia.Pace(() => imported != null);
             return imported;
-        }
-
-        /// <summary>
-        /// Steps the frame loop until done, pacing the frames since LibreOffice takes seconds.
-        /// </summary>
-        private static void Pace(Func<bool> done)
-        {
-            for (int frame = 0; frame < 6000 && !done(); frame++)
-            {
-                Engine.Step();
-                Thread.Sleep(10);
-            }
-            Assert.True(done());
-        }
-
-        private static void ClosePopupNaming(string file)
-        {
-            VisualElement popup = ((PopupSystem)Builder.Provider.PopupSystem).CurrentPopup;
-            Assert.Contains(file, popup.Q<Label>("text").text);
-            popup.Q<Button>().Click();
         }
 
         private string[] Entries()
@@ -186,45 +161,9 @@ namespace WorldBuilder.Tests
             File.WriteAllText(path, "content of " + file);
             return path;
         }
-
-        /// <summary>
-        /// A two-page PDF (portrait, then landscape), or a two-slide deck LibreOffice saves as PPTX.
-        /// </summary>
-        private string MakeDocument(string file)
-        {
-            string path = Path.Combine(m_Folder, file);
-            if (file.EndsWith(".pdf"))
-            {
-                File.WriteAllText(path, TWO_PAGE_PDF, Encoding.ASCII);
-                return path;
-            }
-            string flat = Path.ChangeExtension(path, ".fodp");
-            File.WriteAllText(flat, TWO_SLIDE_PRESENTATION);
-            var info = new ProcessStartInfo("soffice") { RedirectStandardOutput = true };
-            info.ArgumentList.Add("-env:UserInstallation=" + new Uri(Path.Combine(m_Folder, "profile")).AbsoluteUri);
-            foreach (string argument in new[] { "--headless", "--convert-to", "pptx", "--outdir", m_Folder, flat })
-                info.ArgumentList.Add(argument);
-            using (var soffice = System.Diagnostics.Process.Start(info))
-            {
-                soffice.StandardOutput.ReadToEnd();
-                soffice.WaitForExit();
-            }
-            return path;
-        }
         #endregion
 
         #region Fields
-        private const string TWO_PAGE_PDF = "%PDF-1.4\n1 0 obj<</Type/Catalog/Pages 2 0 R>>endobj\n" +
-            "2 0 obj<</Type/Pages/Kids[3 0 R 4 0 R]/Count 2>>endobj\n" +
-            "3 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 200]>>endobj\n" +
-            "4 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 300 100]>>endobj\ntrailer<</Root 1 0 R>>\n%%EOF";
-
-        private const string TWO_SLIDE_PRESENTATION = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
-            "<office:document xmlns:office=\"urn:oasis:names:tc:opendocument:xmlns:office:1.0\" " +
-            "xmlns:draw=\"urn:oasis:names:tc:opendocument:xmlns:drawing:1.0\" office:version=\"1.2\" " +
-            "office:mimetype=\"application/vnd.oasis.opendocument.presentation\"><office:body><office:presentation>" +
-            "<draw:page draw:name=\"A\"/><draw:page draw:name=\"B\"/></office:presentation></office:body></office:document>";
-
         private readonly string m_Folder = Directory.CreateTempSubdirectory("AssetImportTests").FullName;
         private readonly Guid m_Id = Guid.NewGuid();
         private string Bundle => AssetFileHelper.GenerateAssetFilePath(m_Folder, m_Id);

@@ -110,7 +110,7 @@ namespace WorldBuilder.Tests
             if (content != null)
                 File.WriteAllText(path, content);
 
-            string log = CaptureLog(() => Assert.Null(AssetMetaFileHelper.Load(path)));
+            string log = Builder.CaptureLog(() => Assert.Null(AssetMetaFileHelper.Load(path)));
 
             Assert.Contains("Error: Failed to load meta file", log);
         }
@@ -171,25 +171,6 @@ namespace WorldBuilder.Tests
             Assert.Equal(new[] { photo, clip }, database.Search(media, "ADA", null, IAssetDatabase.SearchOptions.OriginCreator));
             Assert.Equal(new[] { song }, database.Search(media, null, new List<IAssetsProvider> { theirs }));
             UnityEngine.Object.Destroy(database.gameObject);
-        }
-
-        /// <summary>
-        /// What the engine's Debug writes to the console while the action runs.
-        /// </summary>
-        internal static string CaptureLog(Action action)
-        {
-            TextWriter original = Console.Out;
-            var writer = new StringWriter();
-            Console.SetOut(writer);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-            return writer.ToString();
         }
 
         private static AssetDatabase NewDatabase()

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 using Daltavio.Processes;
 using UnityEngine;
@@ -54,6 +55,25 @@ namespace WorldBuilder.Tests
         {
             process.Start();
             StepUntil(process.IsFinished);
+        }
+
+        /// <summary>
+        /// What the engine's Debug writes to the console while the action runs.
+        /// </summary>
+        public static string CaptureLog(Action action)
+        {
+            TextWriter original = Console.Out;
+            var writer = new StringWriter();
+            Console.SetOut(writer);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(original);
+            }
+            return writer.ToString();
         }
         #endregion
         #region Fields

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
-
-using Newtonsoft.Json;
 
 using TMPro;
 
@@ -24,7 +21,7 @@ namespace WorldBuilder.Tests
     /// F1: the button (ButtonData with ButtonPhysics) and the XR push button.
     /// </summary>
     [Collection("Engine")]
-    public class ButtonTests : InteractiveTestBase
+    public class ButtonTests : SceneTest
     {
         #region Methods
         [Fact]
@@ -86,6 +83,33 @@ namespace WorldBuilder.Tests
             Assert.Equal(blue, Pixel(Part<SpriteRenderer>(restored, "BottomRenderer")));
             restored.ChangeIsActive(true);
             Assert.Equal(restored.NormalColor, Pixel(Part<SpriteRenderer>(restored, "BottomRenderer")));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void FingertipPushClicksOnceUnlessTheButtonIsDeactivated(bool isActive)
+        {
+            var clicked = Signal<BoolSignal>();
+            var button = NewObject().AddComponent<ButtonData>();
+            button.transform.position = new Vector3(0f, 20f, 0f);
+            button.ClickedSignalConnector.AddOutgoing(clicked.Id);
+            button.ChangeIsActive(isActive);
+            var finger = NewObject("Fingertip");
+            finger.AddComponent<BoxCollider>().size = 0.01f * Vector3.one;
+            finger.AddComponent<Rigidbody>().isKinematic = true;
+
+            // In front of the 0.05 deep face, on it, at the bottom (twice), then out of the trigger.
+            var pulses = new List<bool>();
+            foreach (float z in new[] { -0.03f, 0.01f, 0.048f, 0.048f, -0.1f })
+            {
+                finger.transform.position = button.transform.position + new Vector3(0f, 0f, z);
+                Engine.Step();
+                pulses.Add(clicked.Value);
+            }
+            Assert.Equal(new[] { false, false, isActive, false, false }, pulses);
+            Assert.Equal(isActive ? button.ClickedColor : button.DeactivatedColor,
+                Pixel(Part<SpriteRenderer>(button, "BottomRenderer")));
         }
 
         [Theory]
@@ -250,106 +274,5 @@ namespace WorldBuilder.Tests
 
             public Transform GetAttachTransform(IXRInteractable interactable) => Attach;
         }
-    }
-
-    /// <summary>
-    /// Shared set-up of the interactive object tests (F1-F6): the started builder, asset objects and signals put in
-    /// by the test, saving and restoring a component as the builder does, and removal of what a test made.
-    /// </summary>
-    public abstract class InteractiveTestBase : IDisposable
-    {
-        #region Methods
-        protected InteractiveTestBase()
-        {
-            Assert.NotNull(Builder.Provider);
-        }
-
-        /// <summary>
-        /// A new GameObject (removed after the test) with empty children of the given names.
-        /// </summary>
-        protected GameObject NewObject(string name = "Object", params string[] children)
-        {
-            var go = Track(new GameObject(name));
-            foreach (var child in children)
-                new GameObject(child).transform.SetParent(go.transform, false);
-            return go;
-        }
-
-        protected GameObject Track(GameObject go)
-        {
-            m_Objects.Add(go);
-            return go;
-        }
-
-        /// <summary>
-        /// Puts an asset holding the given object into the asset database.
-        /// </summary>
-        protected Guid AddAsset(AssetTypes type, object assetObject)
-        {
-            var metaData = new AssetMetaData();
-            metaData.ChangeValues(Guid.NewGuid(), type, type.ToString(), "", null);
-            var asset = new Asset(metaData);
-            asset.SetAssetObject(assetObject);
-            AssetDatabase.Instance.AddAsset(asset);
-            m_Assets.Add(asset);
-            return metaData.Id;
-        }
-
-        /// <summary>
-        /// A new signal in the signals manager.
-        /// </summary>
-        protected T Signal<T>() where T : SignalBase, new()
-        {
-            var signal = new T();
-            SignalsManager.Instance.Add(signal);
-            m_Signals.Add(signal);
-            return signal;
-        }
-
-        /// <summary>
-        /// Saves the component and restores it on a fresh component, then runs one frame.
-        /// </summary>
-        protected T Restore<T>(T saved, GameObject target = null) where T : DataComponentBase
-        {
-            return Load<T>(JsonConvert.SerializeObject(saved), target);
-        }
-
-        /// <summary>
-        /// As the builder loads a component: added, populated from its JSON, AfterDeserialization; then one frame.
-        /// </summary>
-        protected T Load<T>(string json, GameObject target = null) where T : DataComponentBase
-        {
-            var restored = (target ?? NewObject()).AddComponent<T>();
-            JsonConvert.PopulateObject(json, restored);
-            restored.AfterDeserialization();
-            Engine.Step();
-            return restored;
-        }
-
-        /// <summary>
-        /// The component T on the descendant (or the object itself) of the given name.
-        /// </summary>
-        protected static T Part<T>(Component root, string name) where T : Component
-        {
-            return root.GetComponentsInChildren<T>(true).First(part => part.gameObject.name == name);
-        }
-
-        public void Dispose()
-        {
-            foreach (var go in m_Objects)
-                UnityEngine.Object.Destroy(go);
-            foreach (var asset in m_Assets)
-                AssetDatabase.Instance.RemoveAsset(asset);
-            foreach (var signal in m_Signals)
-                SignalsManager.Instance.Delete(signal);
-            Engine.Step();
-        }
-        #endregion
-
-        #region Fields
-        private readonly List<GameObject> m_Objects = new List<GameObject>();
-        private readonly List<Asset> m_Assets = new List<Asset>();
-        private readonly List<SignalBase> m_Signals = new List<SignalBase>();
-        #endregion
     }
 }

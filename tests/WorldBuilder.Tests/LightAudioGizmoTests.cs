@@ -150,7 +150,7 @@ namespace WorldBuilder.Tests
 
             GameObject lamp = New("Lamp");
             lamp.AddComponent<LightData>();
-            string log = CaptureLog(() => New("Speaker").AddComponent<AudioData>());
+            string log = Builder.CaptureLog(() => New("Speaker").AddComponent<AudioData>());
 
             Assert.Contains("LightGizmo(Clone)", lamp.transform.Cast<Transform>().Select(t => t.name));
             Assert.Contains("Error: Couldn't find entry for: WorldBuilder.Core.Components.AudioData", log);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -21,34 +20,48 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// Base of the scene tests (E1-E10): the started builder's singletons, objects made by a test (destroyed after
-    /// it), data components saved and restored as the builder does, signals and assets in the scene registries.
+    /// Base of the scene and interactive object tests (E1-E10, F1-F6): the started builder's singletons, objects,
+    /// signals and assets made by a test (removed after it), data components saved and restored as the builder does.
     /// </summary>
     public abstract class SceneTest : IDisposable
     {
         #region Methods
         protected SceneTest()
         {
-            _ = Builder.Provider;
+            Assert.NotNull(Builder.Provider);
         }
 
         public void Dispose()
         {
             foreach (GameObject go in m_Objects)
-            {
                 GameObject.Destroy(go);
-            }
             foreach (Asset asset in m_Assets)
-            {
                 AssetDatabase.Instance.RemoveAsset(asset);
-            }
+            foreach (SignalBase signal in m_Signals)
+                SignalsManager.Instance.Delete(signal);
             Engine.Step();
         }
 
         protected GameObject New(string name, Vector3 position = default)
         {
-            var go = new GameObject(name);
+            var go = Track(new GameObject(name));
             go.transform.position = position;
+            return go;
+        }
+
+        /// <summary>
+        /// A new GameObject (removed after the test) with empty children of the given names.
+        /// </summary>
+        protected GameObject NewObject(string name = "Object", params string[] children)
+        {
+            var go = New(name);
+            foreach (var child in children)
+                Child(go, child);
+            return go;
+        }
+
+        protected GameObject Track(GameObject go)
+        {
             m_Objects.Add(go);
             return go;
         }
@@ -103,10 +116,14 @@ namespace WorldBuilder.Tests
             return target;
         }
 
-        protected static T Signal<T>(string name) where T : SignalBase
+        /// <summary>
+        /// A new signal in the signals manager; a named one always invokes its listeners.
+        /// </summary>
+        protected T Signal<T>(string name = null) where T : SignalBase, new()
         {
-            var signal = (T)Activator.CreateInstance(typeof(T), name, true);
+            var signal = name == null ? new T() : (T)Activator.CreateInstance(typeof(T), name, true);
             SignalsManager.Instance.Add(signal);
+            m_Signals.Add(signal);
             return signal;
         }
 
@@ -152,20 +169,32 @@ namespace WorldBuilder.Tests
             }
         }
 
-        protected static string CaptureLog(Action action)
+        /// <summary>
+        /// Saves the component and restores it on a fresh component, then runs one frame.
+        /// </summary>
+        protected T Restore<T>(T saved, GameObject target = null) where T : DataComponentBase
         {
-            TextWriter previous = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(previous);
-            }
-            return log.ToString();
+            return Load<T>(JsonConvert.SerializeObject(saved), target);
+        }
+
+        /// <summary>
+        /// As the builder loads a component: added, populated from its JSON, AfterDeserialization; then one frame.
+        /// </summary>
+        protected T Load<T>(string json, GameObject target = null) where T : DataComponentBase
+        {
+            var restored = (target ?? NewObject()).AddComponent<T>();
+            JsonConvert.PopulateObject(json, restored);
+            restored.AfterDeserialization();
+            Engine.Step();
+            return restored;
+        }
+
+        /// <summary>
+        /// The component T on the descendant (or the object itself) of the given name.
+        /// </summary>
+        protected static T Part<T>(Component root, string name) where T : Component
+        {
+            return root.GetComponentsInChildren<T>(true).First(part => part.gameObject.name == name);
         }
 
         protected static void AssertClose(Vector3 expected, Vector3 actual)
@@ -177,6 +206,7 @@ namespace WorldBuilder.Tests
         #region Fields
         private readonly List<GameObject> m_Objects = new List<GameObject>();
         private readonly List<Asset> m_Assets = new List<Asset>();
+        private readonly List<SignalBase> m_Signals = new List<SignalBase>();
         #endregion
     }
 
@@ -234,7 +264,7 @@ namespace WorldBuilder.Tests
             identity.AddTag("red");
             identity.AddTag("wood");
             identity.RemoveTag("wood");
-            string log = CaptureLog(() => identity.RemoveTag("metal"));
+            string log = Builder.CaptureLog(() => identity.RemoveTag("metal"));
             Guid guid = identity.Guid;
 
             var restored = Reload(identity.gameObject).GetComponent<ObjectIdentifierData>();

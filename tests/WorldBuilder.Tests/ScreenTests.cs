@@ -17,7 +17,7 @@ namespace WorldBuilder.Tests
     /// F3-F5: the screen and image screen, the image collection screen and the video screen.
     /// </summary>
     [Collection("Engine")]
-    public class ScreenTests : InteractiveTestBase
+    public class ScreenTests : SceneTest
     {
         #region Methods
         [Fact]

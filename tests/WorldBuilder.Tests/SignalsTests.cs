@@ -182,7 +182,7 @@ namespace WorldBuilder.Tests
             Assert.Equal(expected, calls);
         }
 
-        private static T Out<T>(SignalConnector connector) where T : SignalBase
+        private T Out<T>(SignalConnector connector) where T : SignalBase, new()
         {
             T signal = Signal<T>("Out " + typeof(T).Name);
             connector.AddOutgoing(signal.Id);

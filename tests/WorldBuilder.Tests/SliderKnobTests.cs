@@ -15,7 +15,7 @@ namespace WorldBuilder.Tests
     /// F2: the slider and the knob (SliderData, KnobData, ValueInteractableData with XRSlider and XRKnob).
     /// </summary>
     [Collection("Engine")]
-    public class SliderKnobTests : InteractiveTestBase
+    public class SliderKnobTests : SceneTest
     {
         #region Methods
         [Fact]

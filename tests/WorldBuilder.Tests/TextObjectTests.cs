@@ -17,7 +17,7 @@ namespace WorldBuilder.Tests
     /// F6: the text object (TextObjectData with its TextMeshPro, border and background).
     /// </summary>
     [Collection("Engine")]
-    public class TextObjectTests : InteractiveTestBase
+    public class TextObjectTests : SceneTest
     {
         #region Methods
         [Fact]

@@ -31,14 +31,6 @@ namespace UnityEngine.Events
         }
 
         /// <summary>
-        /// Removes the first occurrence of a listener.
-        /// </summary>
-        public void RemoveListener(UnityAction call)
-        {
-            m_Listeners.Remove(call);
-        }
-
-        /// <summary>
         /// Calls every listener.
         /// </summary>
         public void Invoke()

@@ -27,9 +27,6 @@ namespace UnityEngine
             this.size = size;
         }
 
-        public static bool operator ==(Bounds a, Bounds b) => a.Equals(b);
-        public static bool operator !=(Bounds a, Bounds b) => !a.Equals(b);
-
         /// <summary>Exact value equality.</summary>
         public bool Equals(Bounds other) => center.Equals(other.center) && size.Equals(other.size);
 

@@ -54,9 +54,6 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public static bool operator ==(Color x, Color y) => x.Equals(y);
-        public static bool operator !=(Color x, Color y) => !x.Equals(y);
-
         /// <summary>Exact channel equality.</summary>
         public bool Equals(Color other) =>
             r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);

@@ -35,9 +35,6 @@ namespace UnityEngine
             };
         }
 
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
-
         /// <summary>Exact element equality.</summary>
         public bool Equals(Matrix4x4 o) =>
             m00.Equals(o.m00) && m01.Equals(o.m01) && m02.Equals(o.m02) && m03.Equals(o.m03) &&

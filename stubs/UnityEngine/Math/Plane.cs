@@ -28,9 +28,6 @@ namespace UnityEngine
         /// <summary>Signed distance from the plane to point; positive on the side the normal faces.</summary>
         public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
 
-        public static bool operator ==(Plane a, Plane b) => a.Equals(b);
-        public static bool operator !=(Plane a, Plane b) => !a.Equals(b);
-
         /// <summary>Exact value equality.</summary>
         public bool Equals(Plane other) => m_Normal.Equals(other.m_Normal) && m_Distance.Equals(other.m_Distance);
 

@@ -102,9 +102,6 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => a.Equals(b);
-        public static bool operator !=(Quaternion a, Quaternion b) => !a.Equals(b);
-
         /// <summary>Exact component equality.</summary>
         public bool Equals(Quaternion other) =>
             x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);

@@ -35,9 +35,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-        public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
-
         /// <summary>Exact value equality.</summary>
         public bool Equals(Rect other) =>
             x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height);

@@ -27,9 +27,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
-        public static bool operator !=(Vector2 a, Vector2 b) => !a.Equals(b);
-
         /// <summary>Exact component equality.</summary>
         public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
 

@@ -35,9 +35,6 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public static bool operator ==(Vector4 a, Vector4 b) => a.Equals(b);
-        public static bool operator !=(Vector4 a, Vector4 b) => !a.Equals(b);
-
         /// <summary>Exact component equality.</summary>
         public bool Equals(Vector4 other) =>
             x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);

@@ -1,5 +1,6 @@
 // Stand-in for the trigger messages of Unity's physics (Unity engine): once a frame, a trigger collider whose
-// world bounds overlap another collider's sends OnTriggerEnter, and OnTriggerExit when they part; no forces.
+// world bounds overlap another collider's sends OnTriggerEnter, OnTriggerStay on each later frame they still
+// overlap, and OnTriggerExit when they part; no forces.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -53,10 +54,8 @@ namespace UnityEngine
             s_Touching = touching;
             foreach ((Collider a, Collider b) in touching)
             {
-                if (!previous.Contains((a, b)) && !previous.Contains((b, a)))
-                {
-                    Send(a, b, "OnTriggerEnter");
-                }
+                bool stays = previous.Contains((a, b)) || previous.Contains((b, a));
+                Send(a, b, stays ? "OnTriggerStay" : "OnTriggerEnter");
             }
             foreach ((Collider a, Collider b) in previous)
             {

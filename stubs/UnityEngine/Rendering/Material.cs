@@ -153,14 +153,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A float property by property id.
-        /// </summary>
-        public float GetFloat(int nameID)
-        {
-            return GetFloat(Shader.PropertyName(nameID));
-        }
-
-        /// <summary>
         /// Sets a float property.
         /// </summary>
         public void SetFloat(string name, float value)

@@ -57,15 +57,5 @@ namespace UnityEngine.UIElements
             element.RegisterCallback(callback);
             return true;
         }
-
-        /// <summary>
-        /// Unregisters a value-change callback.
-        /// </summary>
-        public static bool UnregisterValueChangedCallback<T>(this INotifyValueChanged<T> control, EventCallback<ChangeEvent<T>> callback)
-        {
-            if (control is not VisualElement element) return false;
-            element.UnregisterCallback(callback);
-            return true;
-        }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.UIElements.DropdownMenuAction (Unity engine): an entry of a dropdown menu with its status.
+// Stand-in for UnityEngine.UIElements.DropdownMenuAction (Unity engine): an entry of a dropdown menu; here only its
+// Status flags are used.
 using System;
 
 namespace UnityEngine.UIElements
@@ -20,23 +21,5 @@ namespace UnityEngine.UIElements
             Checked = 4,
             Hidden = 8
         }
-
-        #region Properties
-        /// <summary>The action's menu name.</summary>
-        public string name { get; }
-        /// <summary>The action's status.</summary>
-        public Status status { get; }
-        #endregion
-
-        #region Methods
-        /// <summary>
-        /// Creates an action with a name and a status.
-        /// </summary>
-        public DropdownMenuAction(string actionName, Status status)
-        {
-            name = actionName;
-            this.status = status;
-        }
-        #endregion
     }
 }

@@ -21,11 +21,6 @@ namespace UnityEngine.UIElements
         public string tooltip { get; set; }
 
         /// <summary>
-        /// The element this one was added to, or null.
-        /// </summary>
-        public VisualElement parent => m_Parent;
-
-        /// <summary>
         /// Number of direct children.
         /// </summary>
         public int childCount => m_Children.Count;
@@ -141,14 +136,6 @@ namespace UnityEngine.UIElements
         internal void RegisterCallback<TEventType>(EventCallback<TEventType> callback)
         {
             if (!m_Callbacks.Contains(callback)) m_Callbacks.Add(callback);
-        }
-
-        /// <summary>
-        /// Unregisters a callback.
-        /// </summary>
-        internal void UnregisterCallback<TEventType>(EventCallback<TEventType> callback)
-        {
-            m_Callbacks.Remove(callback);
         }
         #endregion
 

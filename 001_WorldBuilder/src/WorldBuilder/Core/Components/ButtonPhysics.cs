@@ -78,6 +78,63 @@ namespace WorldBuilder.Core.Components
         }
 
         /// <summary>
+        /// A fingertip enters the trigger: the push counts only if the button is active at that moment.
+        /// </summary>
+        /// <param name="other"></param>
+        private void OnTriggerEnter(Collider other)
+        {
+            m_ValidEntering = CheckIfInteractionIsValid(other);
+            m_EnterPoint = other.transform.position;
+            m_EnterTime = Time.time;
+        }
+
+        /// <summary>
+        /// While the fingertip stays in the interaction zone the touch base follows it; reaching the dead zone
+        /// above the bottom pushes the button once.
+        /// </summary>
+        /// <param name="other"></param>
+        private void OnTriggerStay(Collider other)
+        {
+            float distance = CalculateDistance(other.transform);
+            if (!m_ValidEntering || distance > m_InteractionZone * m_DistanceBottomToTouchBaseDefault)
+                return;
+
+            ChangeTouchBasePosition(distance);
+            if (Time.time - m_EnterTime >= m_HighlightWaitTime)
+                ActivateHoverHighlighting();
+
+            if (distance <= m_DeadZone * m_DistanceBottomToTouchBaseDefault && !m_IsClicked && !m_IsHeld)
+            {
+                HandleClickMechanism();
+                if (m_PushMode == PushMode.Click)
+                    InvokeClick();
+                else if (m_PushMode == PushMode.Toggle)
+                    InvokeToggle();
+                else
+                    InvokeHeld();
+            }
+        }
+
+        /// <summary>
+        /// The fingertip leaves: a held button is released, the touch base and the highlight return.
+        /// </summary>
+        /// <param name="other"></param>
+        private void OnTriggerExit(Collider other)
+        {
+            if (!m_ValidEntering)
+                return;
+
+            m_IsClicked = false;
+            if (m_IsHeld)
+            {
+                m_IsHeld = false;
+                InvokeHeld();
+            }
+            SetTouchBasePositionToDefault();
+            ActivateNormalHighlighting();
+        }
+
+        /// <summary>
         /// Registers a click callback.
         /// </summary>
         /// <param name="callback"></param>
