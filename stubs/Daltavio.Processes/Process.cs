@@ -12,15 +12,14 @@ namespace Daltavio.Processes
     public class Process
     {
         /// <summary>
-        /// The lifecycle states of a process; COMPLETED is the same value as Success.
+        /// The lifecycle states of a process.
         /// </summary>
         public enum ProcessStatus
         {
             NotStarted,
             Running,
             Success,
-            Failed,
-            COMPLETED = Success
+            Failed
         }
 
         #region Properties

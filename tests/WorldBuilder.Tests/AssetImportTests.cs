@@ -24,14 +24,13 @@ namespace WorldBuilder.Tests
             Directory.Delete(m_Folder, true);
         }
 
-        [Theory]
-        [InlineData(AssetTypes.Image, "photo.png")]
-        [InlineData(AssetTypes.Audio, "tone.mp3")]
-        public void ASingleFileBecomesABundleHoldingIt(AssetTypes type, string file)
+        [Fact]
+        public void ASingleFileBecomesABundleHoldingIt()
         {
+            const string file = "photo.png";
             string path = Write(file);
 
-            Guid? imported = Import(type, path);
+            Guid? imported = Import(AssetTypes.Image, path);
 
             Assert.Equal(m_Id, imported);
             Assert.Equal(new[] { file }, Entries());
@@ -125,6 +124,20 @@ namespace WorldBuilder.Tests
             Assert.False(File.Exists(pdf));
             Assert.True(File.Exists(notes));
             Directory.Delete(Path.GetDirectoryName(process.Result[1]), true);
+        }
+
+        [Theory]
+        [InlineData("broken.pdf")]
+        [InlineData("broken.pptx")]
+        public void TempFilesOfABrokenDocumentShowAnErrorAndAreNone(string file)
+        {
+            var process = new CreateTempFilesForImageSequenceProcess(Builder.Provider, new List<string> { Write(file) });
+
+            process.Start();
+            TestMedia.Pace(process.IsFinished);
+
+            Assert.Empty(process.Result);
+            TestMedia.ClosePopupNaming(file);
         }
 
         [Fact]

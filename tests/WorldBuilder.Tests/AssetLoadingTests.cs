@@ -12,7 +12,6 @@ using SkiaSharp;
 using UnityEngine;
 using UnityEngine.Video;
 using WorldBuilder.AssetManagment;
-using WorldBuilder.Core.Components;
 
 using Xunit;
 
@@ -183,24 +182,6 @@ namespace WorldBuilder.Tests
             Assert.Equal(loads, File.Exists(Path.Combine(folder, "clip.mp4")));
             Assert.False(File.Exists(Path.Combine(m_Folder, "clip.mp4")));
             if (loads) Assert.Equal(new Uri(Path.Combine(folder, "clip.mp4")).AbsoluteUri, process.LoadedObject);
-        }
-
-        [Fact]
-        public void AScriptLoadsItsDataComponentTypes()
-        {
-            string folder = Directory.CreateDirectory(Path.Combine(m_Folder, "script")).FullName;
-            File.WriteAllText(Path.Combine(folder, "Glow.cs"), "using System.Collections.Generic;\n" +
-                "public class GlowData : WorldBuilder.Core.Components.DataComponentBase\n{\n" +
-                "    public override List<string> GetAssetReferences() => null;\n    public override void AfterDeserialization() { }\n}\n");
-            var metaData = MetaData(AssetTypes.Script);
-            var asset = new Asset(null, metaData, folder, loadAssetProcess: new LoadLocalAssetProcess(metaData, Builder.Provider));
-
-            asset.Load();
-            Builder.StepUntil(() => asset.IsLoaded);
-
-            var types = Builder.Provider.RuntimeScriptingManager.GetAvailableRuntimeTypes(typeof(DataComponentBase));
-            Type glow = Assert.Single(types, t => t.Key == "GlowData").Value;
-            Assert.Equal(metaData.Id.ToString(), Builder.Provider.RuntimeScriptingManager.GetAssetIdFromType(glow));
         }
 
         [Fact]

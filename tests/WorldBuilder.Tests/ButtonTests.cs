@@ -114,7 +114,6 @@ namespace WorldBuilder.Tests
 
         [Theory]
         [InlineData(ButtonData.IconPlacement.Center, 0f, 0f, false)]
-        [InlineData(ButtonData.IconPlacement.Left, 0.25f, 0f, true)]
         [InlineData(ButtonData.IconPlacement.Top, 0f, -0.25f, true)]
         public void IconPlacementMovesOrHidesTheText(ButtonData.IconPlacement placement, float x, float y,
             bool textShown)

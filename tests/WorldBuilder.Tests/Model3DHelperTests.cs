@@ -12,6 +12,7 @@ namespace WorldBuilder.Tests
     [Collection("Engine")]
     public class Model3DHelperTests
     {
+        #region Methods
         [Fact]
         public void LoneWrapperIsFlattenedAndMeshesGetCentredVerticesAndColliders()
         {
@@ -31,12 +32,12 @@ namespace WorldBuilder.Tests
 
             Assert.True(wrapper == null);
             Assert.Equal(new[] { "Cube", "Empty" }, Children(root));
-            Near(emptyPosition, empty.transform.position);
-            Near(forward, cube.transform.forward);
+            SceneTest.AssertClose(emptyPosition, empty.transform.position);
+            SceneTest.AssertClose(forward, cube.transform.forward);
             Mesh mesh = cube.GetComponent<MeshFilter>().sharedMesh;
-            Near(Vector3.zero, mesh.vertices.Aggregate(Vector3.zero, (sum, v) => sum + v));
-            for (int i = 0; i < worldVertices.Length; i++) Near(worldVertices[i], WorldVertices(cube)[i]);
-            Near(handlePosition, handle.transform.position);
+            SceneTest.AssertClose(Vector3.zero, mesh.vertices.Aggregate(Vector3.zero, (sum, v) => sum + v));
+            for (int i = 0; i < worldVertices.Length; i++) SceneTest.AssertClose(worldVertices[i], WorldVertices(cube)[i]);
+            SceneTest.AssertClose(handlePosition, handle.transform.position);
             Assert.Same(mesh, cube.GetComponent<MeshCollider>().sharedMesh);
             Assert.Equal(new Vector3(4, 0, 0), shared.vertices[2]);
             Assert.Null(empty.GetComponent<MeshCollider>());
@@ -61,11 +62,11 @@ namespace WorldBuilder.Tests
 
             Assert.Equal(new[] { "Body", "Arm" }, Children(root));
             Assert.True(translation == null && rotation == null);
-            Near(position, arm.transform.position);
-            Near(forward, arm.transform.forward);
-            Near(scale, arm.transform.lossyScale);
+            SceneTest.AssertClose(position, arm.transform.position);
+            SceneTest.AssertClose(forward, arm.transform.forward);
+            SceneTest.AssertClose(scale, arm.transform.lossyScale);
             Assert.Same(arm.transform, hand.transform.parent);
-            Near(handPosition, hand.transform.position);
+            SceneTest.AssertClose(handPosition, hand.transform.position);
             Object.Destroy(root);
             Engine.Step();
         }
@@ -89,10 +90,6 @@ namespace WorldBuilder.Tests
         {
             return go.GetComponent<MeshFilter>().sharedMesh.vertices.Select(go.transform.TransformPoint).ToArray();
         }
-
-        private static void Near(Vector3 expected, Vector3 actual)
-        {
-            Assert.True((expected - actual).magnitude < 1e-4f, $"expected {expected}, got {actual}");
-        }
+        #endregion
     }
 }

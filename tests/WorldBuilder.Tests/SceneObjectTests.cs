@@ -197,7 +197,7 @@ namespace WorldBuilder.Tests
             return root.GetComponentsInChildren<T>(true).First(part => part.gameObject.name == name);
         }
 
-        protected static void AssertClose(Vector3 expected, Vector3 actual)
+        internal static void AssertClose(Vector3 expected, Vector3 actual)
         {
             Assert.True((expected - actual).magnitude < 1e-4f, $"Expected {expected}, got {actual}");
         }

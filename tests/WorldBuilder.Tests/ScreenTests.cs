@@ -6,7 +6,6 @@ using UnityEngine;
 
 using WorldBuilder.AssetManagment;
 using WorldBuilder.Core.Components;
-using WorldBuilder.Plugins.Serialization;
 using WorldBuilder.Signals;
 
 using Xunit;
@@ -68,18 +67,8 @@ namespace WorldBuilder.Tests
             var frame = target.transform.GetChild(0).gameObject.AddComponent<MeshCollider>();
             frame.sharedMesh = new Mesh();
 
-            ScreenData restored;
-            DataComponentBase.SetLoadShallowAssets(true);
-            DataComponentBase.SetShallowAssets(new Dictionary<string, ShallowAsset>());
-            try
-            {
-                restored = Restore(screen, target);
-            }
-            finally
-            {
-                DataComponentBase.SetLoadShallowAssets(false);
-                DataComponentBase.SetShallowAssets(null);
-            }
+            ScreenData restored = null;
+            Playing(() => restored = Restore(screen, target));
             var rigidbody = restored.GetComponent<Rigidbody>();
             Assert.Equal(body, rigidbody != null);
             Assert.Equal(kinematic, rigidbody != null && rigidbody.isKinematic);

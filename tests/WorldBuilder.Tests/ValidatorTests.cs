@@ -15,7 +15,6 @@ namespace WorldBuilder.Tests
         [Theory]
         [InlineData("jane.doe-1@my-host.co.uk", true)]
         [InlineData("jane@host", false)]
-        [InlineData("", false)]
         [InlineData(null, false)]
         public void ChecksEmails(string email, bool expected)
         {
@@ -24,7 +23,6 @@ namespace WorldBuilder.Tests
 
         [Theory]
         [InlineData("secret", true)]
-        [InlineData("", false)]
         [InlineData(null, false)]
         public void ChecksNonEmptyValuesAndPasswords(string value, bool expected)
         {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,23 +10,16 @@ namespace WorldBuilder.AssetManagment
     {
         #region Methods
         /// <summary>
-        /// Makes one icon per asset type.
-        /// </summary>
-        public AssetDataProvider()
-        {
-            foreach (AssetTypes assetType in Enum.GetValues(typeof(AssetTypes)))
-            {
-                // Blank placeholder for the icon art of this asset type.
-                m_Icons[assetType] = new Texture2D(ICON_SIZE, ICON_SIZE) { name = assetType + "Icon" };
-            }
-        }
-
-        /// <summary>
-        /// The icon of the asset type.
+        /// The icon of the asset type, made on its first request.
         /// </summary>
         public Texture2D GetIconByAssetType(AssetTypes assetType)
         {
-            return m_Icons[assetType];
+            if (!m_Icons.TryGetValue(assetType, out Texture2D icon))
+            {
+                // Blank placeholder for the icon art of this asset type.
+                icon = m_Icons[assetType] = new Texture2D(ICON_SIZE, ICON_SIZE) { name = assetType + "Icon" };
+            }
+            return icon;
         }
 
         /// <summary>

@@ -195,7 +195,7 @@ namespace WorldBuilder.AssetManagment
             var samples = new List<float>();
             var buffer = new float[4096 * Math.Max(1, channels)];
             int count;
-            while ((count = read(buffer, 0, buffer.Length)) > 0) samples.AddRange(buffer.Take(count));
+            while ((count = read(buffer, 0, buffer.Length)) > 0) samples.AddRange(new ArraySegment<float>(buffer, 0, count));
             return samples.ToArray();
         }
 

@@ -91,9 +91,9 @@ namespace  WorldBuilder.Settings
             var json = File.ReadAllText(m_Filepath);
             var container = JsonUtility.FromJson<SettingsContainer>(json);
 
+            bool parsedUnknown = false;
             // A file with no "settings" entry leaves container.settings null, and this loop then
             // throws.
-            bool parsedUnknown = false;
             foreach (var element in container.settings)
             {
                 if (element.settingType == SettingType.String) m_ParameterSystem.WriteString(element.key, element.value);

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,23 +10,16 @@ namespace WorldBuilder.UI
     {
         #region Methods
         /// <summary>
-        /// Makes one cursor texture per mode.
-        /// </summary>
-        public CursorController()
-        {
-            foreach (ICursorController.Modes mode in Enum.GetValues(typeof(ICursorController.Modes)))
-            {
-                // Blank placeholder for the cursor art of this mode.
-                m_Textures[mode] = new Texture2D(CURSOR_SIZE, CURSOR_SIZE) { name = mode + "Cursor" };
-            }
-        }
-
-        /// <summary>
-        /// Shows the mode's cursor, its hotspot at the texture's top left pixel.
+        /// Shows the mode's cursor (its texture made on first use), its hotspot at the texture's top left pixel.
         /// </summary>
         public void SetCursor(ICursorController.Modes mode)
         {
-            UnityEngine.Cursor.SetCursor(m_Textures[mode], new Vector2(0f, 0f), CursorMode.Auto);
+            if (!m_Textures.TryGetValue(mode, out Texture2D texture))
+            {
+                // Blank placeholder for the cursor art of this mode.
+                texture = m_Textures[mode] = new Texture2D(CURSOR_SIZE, CURSOR_SIZE) { name = mode + "Cursor" };
+            }
+            UnityEngine.Cursor.SetCursor(texture, new Vector2(0f, 0f), CursorMode.Auto);
         }
         #endregion
 

@@ -154,12 +154,7 @@ namespace WorldBuilder.UI
         public IUITable CreateTable(VisualElement parent, string[] columnNames, int[] columnWidths, TableStyles style, TableLabelStyles labelStyle, TableEntryStyles entryStyle)
         {
             VisualElement root = Attach(parent, new VisualElement(), "table-" + Lower(style));
-            UITable table = new UITable(root, columnWidths, "table-entry-" + Lower(entryStyle));
-            Label[] header = Array.ConvertAll(columnNames, n => new Label(n));
-            Array.ForEach(header, l => l.AddToClassList("table-label-" + Lower(labelStyle)));
-            table.Add(header, null, true);
-            root[0].AddToClassList("table-header");
-            return table;
+            return new UITable(root, columnNames, columnWidths, "table-label-" + Lower(labelStyle), "table-entry-" + Lower(entryStyle));
         }
 
         /// <summary>

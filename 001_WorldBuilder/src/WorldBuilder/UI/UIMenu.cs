@@ -16,13 +16,6 @@ namespace WorldBuilder.UI
         public event Action<IUIMenuPage> OnMenuBuild;
         #endregion
 
-        #region Properties
-        /// <summary>
-        /// The open page, or null.
-        /// </summary>
-        public UIMenuPage Page => m_Page;
-        #endregion
-
         #region Methods
         /// <summary>
         /// The menu's pages are shown in uiRoot under the menu's name.

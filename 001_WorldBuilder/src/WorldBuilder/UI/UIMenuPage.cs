@@ -20,11 +20,6 @@ namespace WorldBuilder.UI
         /// Where the chosen entry's page is built.
         /// </summary>
         public VisualElement PageRoot => m_PageRoot;
-
-        /// <summary>
-        /// The registered ids in order.
-        /// </summary>
-        public IReadOnlyList<string> ItemIds => m_ItemIds;
         #endregion
 
         #region Methods
@@ -50,7 +45,6 @@ namespace WorldBuilder.UI
             Button entry = new Button(() => Select(id)) { text = label, tooltip = tooltip };
             entry.AddToClassList("menu-entry");
             m_Items.Add(id, (entry, onPage));
-            m_ItemIds.Add(id);
             m_Entries.Add(entry);
         }
 
@@ -99,7 +93,6 @@ namespace WorldBuilder.UI
         private readonly VisualElement m_Root = null;
         private readonly VisualElement m_Entries = new VisualElement();
         private readonly VisualElement m_PageRoot = new VisualElement();
-        private readonly List<string> m_ItemIds = new List<string>();
         private readonly Dictionary<string, (Button Entry, Action<bool, VisualElement> OnPage)> m_Items = new Dictionary<string, (Button, Action<bool, VisualElement>)>();
         private string m_Selected = null;
         #endregion

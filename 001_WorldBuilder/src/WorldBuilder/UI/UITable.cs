@@ -5,19 +5,21 @@ using WorldBuilder.Plugins.UI;
 namespace WorldBuilder.UI
 {
     /// <summary>
-    /// A table made by the element factory: one row element per Add, one column width per entry.
+    /// A table made by the element factory: a header row of column names, then one row element per Add.
     /// </summary>
     public class UITable : IUITable
     {
         #region Methods
         /// <summary>
-        /// Rows are added under root; text entries get entryClass.
+        /// Rows are added under root, starting with the header row (class "table-header", its labels labelClass);
+        /// text entries get entryClass.
         /// </summary>
-        public UITable(VisualElement root, int[] columnWidths, string entryClass)
+        public UITable(VisualElement root, string[] columnNames, int[] columnWidths, string labelClass, string entryClass)
         {
             m_Root = root;
             m_ColumnWidths = columnWidths;
             m_EntryClass = entryClass;
+            AddLabelRow(columnNames, labelClass).AddToClassList("table-header");
         }
 
         /// <summary>
@@ -25,15 +27,25 @@ namespace WorldBuilder.UI
         /// </summary>
         public void Add(string[] entries)
         {
-            Label[] labels = Array.ConvertAll(entries, e => new Label(e));
-            Array.ForEach(labels, l => l.AddToClassList(m_EntryClass));
-            Add(labels, null, true);
+            AddLabelRow(entries, m_EntryClass);
         }
 
         /// <summary>
         /// Appends a row of elements; a row with onClick is a button running it.
         /// </summary>
         public void Add(VisualElement[] elements, Action onClick, bool stretch)
+        {
+            AddRow(elements, onClick, stretch);
+        }
+
+        private VisualElement AddLabelRow(string[] texts, string className)
+        {
+            Label[] labels = Array.ConvertAll(texts, text => new Label(text));
+            Array.ForEach(labels, label => label.AddToClassList(className));
+            return AddRow(labels, null, true);
+        }
+
+        private VisualElement AddRow(VisualElement[] elements, Action onClick, bool stretch)
         {
             VisualElement row = onClick != null ? new Button(onClick) : new VisualElement();
             row.AddToClassList("table-row");
@@ -43,6 +55,7 @@ namespace WorldBuilder.UI
                 row.Add(elements[i]);
             }
             m_Root.Add(row);
+            return row;
         }
         #endregion
 

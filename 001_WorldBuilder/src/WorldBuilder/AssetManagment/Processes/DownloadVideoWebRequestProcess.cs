@@ -13,9 +13,16 @@ namespace WorldBuilder.AssetManagment.Processes
     public class DownloadVideoWebRequestProcess : Process
     {
         #region Properties
+        /// <summary>
+        /// The video's bytes once the process has succeeded.
+        /// </summary>
         public byte[] ResultData => m_ResultData;
         #endregion
+
         #region Methods
+        /// <summary>
+        /// A process reading the video at path (a local path or a file:// URL).
+        /// </summary>
         public DownloadVideoWebRequestProcess(string name, string path) : base(name)
         {
             m_Path = path;
@@ -27,7 +34,6 @@ namespace WorldBuilder.AssetManagment.Processes
             {
                 string path = m_Path.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(m_Path).LocalPath : m_Path;
                 m_ResultData = File.ReadAllBytes(path);
-                m_Status = ProcessStatus.Success;
             }
             catch (Exception e)
             {
@@ -37,6 +43,7 @@ namespace WorldBuilder.AssetManagment.Processes
             yield break;
         }
         #endregion
+
         #region Fields
         private string m_Path = null;
         private byte[] m_ResultData = null;

@@ -84,7 +84,6 @@ namespace WorldBuilder.Core.Components
         private void OnTriggerEnter(Collider other)
         {
             m_ValidEntering = CheckIfInteractionIsValid(other);
-            m_EnterPoint = other.transform.position;
             m_EnterTime = Time.time;
         }
 
