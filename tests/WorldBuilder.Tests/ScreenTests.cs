@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using Scripts.Serialization;
 using UnityEngine;
 
 using WorldBuilder.AssetManagment;
@@ -22,18 +23,34 @@ namespace WorldBuilder.Tests
         [Fact]
         public void ImageScreenShowsItsImageAtTheImagesAspectAndIsRestored()
         {
-            var texture = new Texture2D(200, 100);
             var screen = NewObject().AddComponent<ImageScreenData>();
             Assert.Equal(new Vector3(1.6f, 0.9f, 0f), Corner(screen));
+            // The chosen image isn't loaded yet: a built-in image, read from the Resources folder when the screen asks.
+            string name = "ScreenTest_" + Guid.NewGuid().ToString("N");
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Resources")).FullName, name + ".png");
+            File.WriteAllBytes(file, AssetLoadingTests.TwoColourPng(200, 100, Color.red, Color.red));
+            var metaData = new AssetMetaData();
+            metaData.ChangeValues(Guid.NewGuid(), AssetTypes.Image, name, "", null);
+            metaData.Origin.ChangeValues(AssetSourceTypes.Local, null, null, null, null, name, null);
+            var asset = new Asset(null, metaData, null, loadAssetProcess: new LoadBuiltInAssetProcess(metaData));
+            AssetDatabase.Instance.AddAsset(asset);
+            try
+            {
+                screen.SetImage(metaData.Id);
+                Builder.StepUntil(() => asset.IsLoaded);
+                Engine.Step();
+                Assert.Equal(0.8f, Corner(screen).y, 4);
+                Assert.Equal(new Vector3(1.6f, 0.8f, 0.01f), screen.GetComponent<BoxCollider>().size);
 
-            screen.SetImage(AddAsset(AssetTypes.Image, texture));
-            Engine.Step();
-            Assert.Equal(0.8f, Corner(screen).y, 4);
-            Assert.Equal(new Vector3(1.6f, 0.8f, 0.01f), screen.GetComponent<BoxCollider>().size);
-
-            var restored = Restore(screen);
-            Assert.Same(texture, restored.GetComponent<MeshRenderer>().material.mainTexture);
-            Assert.Equal(0.8f, Corner(restored).y, 4);
+                var restored = Restore(screen);
+                Assert.Same(asset.GetObject(), restored.GetComponent<MeshRenderer>().material.mainTexture);
+                Assert.Equal(0.8f, Corner(restored).y, 4);
+            }
+            finally
+            {
+                AssetDatabase.Instance.RemoveAsset(asset);
+                File.Delete(file);
+            }
         }
 
         [Theory]

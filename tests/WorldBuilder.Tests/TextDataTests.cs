@@ -16,11 +16,12 @@ namespace WorldBuilder.Tests
         [Fact]
         public void GetTextGivesTheSystemLanguagesText()
         {
-            var english = GetText("en-US", "key,English,German\nGREETING,Hello,Hallo\nFAREWELL,Bye,Tschuess\n", "FAREWELL");
-            var german = GetText("de-DE", "key,English,German\nGREETING,Hello,Hallo\nFAREWELL,Bye,Tschuess\n", "FAREWELL");
+            const string table = "key,comment,English,German\nGREETING,hi,Hello,Hallo\nFAREWELL,bye,Bye,Tschuess\n";
 
-            Assert.Equal("Bye", english);
-            Assert.Equal("Tschuess", german);
+            Assert.Equal("Bye", GetText("en-US", table, "FAREWELL"));
+            Assert.Equal("Tschuess", GetText("de-DE", table, "FAREWELL"));
+            // A language without a column gets the English text.
+            Assert.Equal("Bye", GetText("es-ES", table, "FAREWELL"));
         }
 
         [Theory]

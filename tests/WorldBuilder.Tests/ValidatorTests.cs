@@ -33,6 +33,8 @@ namespace WorldBuilder.Tests
         [Theory]
         [InlineData("My Project", true)]
         [InlineData("My/Project", false)]
+        [InlineData("a:b", false)]
+        [InlineData("back\\slash", false)]
         [InlineData(" Project", false)]
         [InlineData("Project ", false)]
         [InlineData("LENGTH255", true)]

@@ -52,9 +52,7 @@ namespace WorldBuilder.Misc
             // MAC: 0x0, ':'
             foreach (char eachChar in folderName)
             {
-                // Uses the invalid characters of the platform the code runs on, not of every
-                // target system.
-                if (System.Array.IndexOf(System.IO.Path.GetInvalidFileNameChars(), eachChar) >= 0)
+                if (System.Array.IndexOf(System.IO.Path.GetInvalidFileNameChars(), eachChar) >= 0 || ":?*\"<>|\\/".IndexOf(eachChar) >= 0)
                 {
                     return false;
                 }

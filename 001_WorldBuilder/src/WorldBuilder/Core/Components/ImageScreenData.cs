@@ -45,8 +45,7 @@ namespace WorldBuilder.Core.Components
             if (asset == null)
                 return;
 
-            // If the asset is not loaded yet, the image is applied later through OnAssetLoaded,
-            // which reads m_ImageAssetGuid rather than id.
+            // If the asset is not loaded yet, the image is applied later through OnAssetLoaded.
             if (!asset.IsLoaded)
             {
                 asset.OnAssetLoaded += OnAssetLoaded;
@@ -148,8 +147,7 @@ namespace WorldBuilder.Core.Components
             // Unsubscribes first, so later loads of the same asset do not apply the image again.
             asset.OnAssetLoaded -= OnAssetLoaded;
 
-            if (!string.IsNullOrEmpty(m_ImageAssetGuid))
-                SetImage(Guid.Parse(m_ImageAssetGuid));
+            SetImage(asset.MetaData.Id);
         }
         #endregion Private functions
     }

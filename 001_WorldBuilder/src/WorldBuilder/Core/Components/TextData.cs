@@ -55,8 +55,7 @@ namespace WorldBuilder.Core.Components
                 return m_TextLibrary["key"][0];
 
             int index = GetLanguageIndex();
-            // The language index is a CSV column number but is used to index a list in
-            // header-match order; a missing key throws.
+            // A missing key throws.
             string text = m_TextLibrary[key][index];
 
             // Falls back to the English text and then to the key.
@@ -214,12 +213,12 @@ namespace WorldBuilder.Core.Components
             {
                 if (lang.Key == language.ToString().ToLower())
                 {
-                    return lang.Index;
+                    return m_Languages.IndexOf(lang);
                 }
             }
 
-            // With no matching language column the first column is used.
-            return 0;
+            // With no matching language column the English text is used (the first column before the headers are read).
+            return Math.Max(0, m_Languages.FindIndex(l => l.Key == "english"));
         }
 
         public void SetAsset(Guid guid)
