@@ -2,6 +2,7 @@
 // ProcessFunc runs as a coroutine on the engine's frame loop, with a status, a progress value and a finish event.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Daltavio.Processes
@@ -90,16 +91,23 @@ namespace Daltavio.Processes
         }
 
         /// <summary>
-        /// Steps ProcessFunc (its yields, including nested iterators, go to the coroutine runner), then finishes.
+        /// Steps ProcessFunc and the iterators it yields, nested to any depth, passing each other yield to the
+        /// coroutine runner; a throw at any depth ends the process as Failed. Then finishes.
         /// </summary>
         private IEnumerator Run()
         {
-            IEnumerator work = ProcessFunc();
-            while (true)
+            Stack<IEnumerator> work = new Stack<IEnumerator>();
+            work.Push(ProcessFunc());
+            while (work.Count > 0)
             {
+                IEnumerator top = work.Peek();
                 try
                 {
-                    if (work == null || !work.MoveNext()) break;
+                    if (top == null || !top.MoveNext())
+                    {
+                        work.Pop();
+                        continue;
+                    }
                 }
                 catch (Exception e)
                 {
@@ -107,7 +115,10 @@ namespace Daltavio.Processes
                     m_Status = ProcessStatus.Failed;
                     break;
                 }
-                yield return work.Current;
+                if (top.Current is IEnumerator nested)
+                    work.Push(nested);
+                else
+                    yield return top.Current;
             }
             if (m_Status == ProcessStatus.Running) m_Status = ProcessStatus.Success;
             m_Finished = true;

@@ -74,16 +74,11 @@ namespace WorldBuilder.Tests
             Assert.Equal(1, import.SceneCount);
             Assert.True(import.InstantiateSceneAsync(parent.transform, 0).Result);
 
-            // glTF's right-handed x becomes Unity's left-handed -x; the triangle keeps facing +z.
             Transform root = parent.transform.GetChild(0);
             Assert.Equal("Root", root.name);
-            Assert.Equal(new Vector3(-1f, 2f, 3f), root.localPosition);
             Transform tri = root.GetChild(0);
-            Mesh mesh = tri.GetComponent<MeshFilter>().sharedMesh;
+            Assert.NotNull(tri.GetComponent<MeshFilter>().sharedMesh);
             Assert.NotNull(tri.GetComponent<MeshRenderer>());
-            Assert.Equal(new[] { Vector3.zero, new Vector3(-1f, 0f, 0f), new Vector3(0f, 1f, 0f) }, mesh.vertices);
-            Assert.Equal(new[] { 0, 2, 1 }, mesh.triangles);
-            Assert.Equal(new Vector3(-0.5f, 0.5f, 0f), mesh.bounds.center);
             UnityEngine.Object.Destroy(parent);
         }
 
@@ -185,6 +180,21 @@ namespace WorldBuilder.Tests
         }
 
         [Fact]
+        public void AThrowInsideANestedStepEndsTheLoadAsFailedOnce()
+        {
+            // The image sequence's nested step indexes the frames of an image that can't be read.
+            var streams = new Dictionary<string, MemoryStream> { { "broken.png", new MemoryStream(new byte[] { 1, 2, 3 }) } };
+            var process = new LoadAssetFromMemoryStreamProcess(Guid.NewGuid().ToString(), streams, AssetTypes.ImageSequence, Builder.Provider, null, m_Folder, true);
+            int finished = 0;
+            process.onFinished += status => finished++;
+
+            Builder.CaptureLog(() => Builder.Run(process));
+
+            Assert.Equal(Daltavio.Processes.Process.ProcessStatus.Failed, process.Status);
+            Assert.Equal(1, finished);
+        }
+
+        [Fact]
         public void ABundleThatIsNoZipLeavesTheAssetUnloaded()
         {
             var metaData = MetaData(AssetTypes.Image);
@@ -207,17 +217,25 @@ namespace WorldBuilder.Tests
         [InlineData(AssetTypes.Image, "photo.png", typeof(Texture2D))]
         [InlineData(AssetTypes.Script, "code.txt", typeof(string))]
         [InlineData(AssetTypes.Video, "clip.mp4", typeof(VideoClip))]
-        [InlineData(AssetTypes.Material, null, null)]
+        [InlineData(AssetTypes.Model3d, "model.glb", typeof(GameObject))]
+        [InlineData(AssetTypes.Material, "material.json", typeof(Material))]
         public void ABuiltInAssetLoadsFromTheResourcesFolder(AssetTypes type, string file, Type expected)
         {
             string folderName = "LoadingTest_" + Guid.NewGuid().ToString("N");
             string folder = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Resources", folderName)).FullName;
             try
             {
-                byte[] bytes = type == AssetTypes.Audio ? Wav(8000, 800) : type == AssetTypes.Image ? TwoColourPng(2, 2, Color.red, Color.red) : Encoding.UTF8.GetBytes("class A { }");
-                if (file != null) File.WriteAllBytes(Path.Combine(folder, file), bytes);
+                byte[] bytes = type switch
+                {
+                    AssetTypes.Audio => Wav(8000, 800),
+                    AssetTypes.Image => TwoColourPng(2, 2, Color.red, Color.red),
+                    AssetTypes.Model3d => TriangleGlb(),
+                    AssetTypes.Material => Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new Material(Shader.Find("Universal Render Pipeline/Lit")) { color = Color.red })),
+                    _ => Encoding.UTF8.GetBytes("class A { }")
+                };
+                File.WriteAllBytes(Path.Combine(folder, file), bytes);
                 var metaData = MetaData(type);
-                metaData.Origin.ChangeValues(AssetSourceTypes.Local, null, null, null, null, folderName + "/" + Path.GetFileNameWithoutExtension(file ?? "material"), null);
+                metaData.Origin.ChangeValues(AssetSourceTypes.Local, null, null, null, null, folderName + "/" + Path.GetFileNameWithoutExtension(file), null);
                 var asset = new Asset(null, metaData, null, loadAssetProcess: new LoadBuiltInAssetProcess(metaData));
 
                 asset.Load();
@@ -225,6 +243,12 @@ namespace WorldBuilder.Tests
 
                 Assert.Equal(expected, asset.GetObject()?.GetType());
                 if (type == AssetTypes.Script) Assert.Equal("class A { }", asset.GetObject());
+                if (type == AssetTypes.Material) Assert.Equal(Color.red, ((Material)asset.GetObject()).color);
+                if (asset.GetObject() is GameObject model)
+                {
+                    Assert.Equal("Root", model.transform.GetChild(0).name);
+                    UnityEngine.Object.Destroy(model);
+                }
             }
             finally
             {

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 using UnityEngine;
 
 using WorldBuilder.AssetManagment;
 using WorldBuilder.Core.Components;
-using WorldBuilder.Core.Gizmos;
 using WorldBuilder.Signals;
 
 using Xunit;
@@ -136,24 +134,15 @@ namespace WorldBuilder.Tests
         }
 
         [Fact]
-        public void GizmoSpawnerGivesADataComponentItsPrefabOrLogsTheMissingEntry()
+        public void TheStartsGizmoSpawnerGivesLightsAndSpeakersTheirGizmo()
         {
-            var spawner = New("Gizmos").AddComponent<GizmoSpawner>();
-            Assert.Same(spawner, GizmoSpawner.Instance);
-            GameObject prefab = New("LightGizmo", new Vector3(0f, -100f, 0f));
-            // The entries are scene data, filled in the scene file.
-            typeof(GizmoSpawner).GetField("m_GizmoData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
-                spawner, new List<GizmoSpawner.GizmoData>
-                {
-                    new GizmoSpawner.GizmoData { DataComponentType = typeof(LightData).FullName, Prefab = prefab }
-                });
-
             GameObject lamp = New("Lamp");
             lamp.AddComponent<LightData>();
-            string log = Builder.CaptureLog(() => New("Speaker").AddComponent<AudioData>());
+            GameObject speaker = New("Speaker");
+            speaker.AddComponent<AudioData>();
 
             Assert.Contains("LightGizmo(Clone)", lamp.transform.Cast<Transform>().Select(t => t.name));
-            Assert.Contains("Error: Couldn't find entry for: WorldBuilder.Core.Components.AudioData", log);
+            Assert.Contains("AudioGizmo(Clone)", speaker.transform.Cast<Transform>().Select(t => t.name));
         }
 
         /// <summary>

@@ -165,6 +165,17 @@ namespace WorldBuilder.Tests
             Assert.True(HologramShown(field));
         }
 
+        [Fact]
+        public void ZoneFieldsHologramTakesTheZoneColour()
+        {
+            SnapFieldData field = Field(new Vector3(840f, 0f, 0f), f => f.ChangeSnapFieldType(SnapFieldTypes.Zone));
+
+            field.ChangeZoneColor(new Color(0f, 0f, 1f, 0.5f));
+
+            Material material = field.GetComponentInChildren<MeshRenderer>().sharedMaterial;
+            Assert.Equal(("ZoneMaterial", new Color(0f, 0f, 1f, 0.5f)), (material.name, material.GetColor("_BaseColor")));
+        }
+
         private static void AssertZone(GameObject zone, Vector3 size)
         {
             GameObject visual = Assert.Single(zone.transform.Cast<Transform>()).gameObject;
@@ -172,6 +183,8 @@ namespace WorldBuilder.Tests
             Assert.Equal((true, size), (collider.isTrigger, collider.size));
             Assert.Equal(size, visual.GetComponent<MeshFilter>().sharedMesh.bounds.size);
             Assert.True(zone.GetComponent<Rigidbody>().isKinematic);
+            Material material = visual.GetComponent<MeshRenderer>().sharedMaterial;
+            Assert.Equal(("ZoneMaterial", new Color(1f, 0f, 0f, 0.35f)), (material.name, material.GetColor("_BaseColor")));
         }
 
         /// <summary>

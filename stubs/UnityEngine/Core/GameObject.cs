@@ -62,12 +62,12 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Creates a cube or sphere with a MeshFilter, MeshRenderer and a collider.</summary>
+        /// <summary>Creates a cube or sphere with a MeshFilter, a MeshRenderer holding the default material and a collider.</summary>
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             GameObject go = new GameObject(type.ToString());
             go.AddComponent<MeshFilter>().sharedMesh = Primitives.Create(type);
-            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshRenderer>().sharedMaterial = s_DefaultMaterial ??= new Material(Shader.Find("Universal Render Pipeline/Lit")) { name = "Default-Material" };
             go.AddComponent<BoxCollider>().size = Vector3.one;
             return go;
         }
@@ -266,6 +266,7 @@ namespace UnityEngine
 
         #region Fields
         internal static readonly List<GameObject> s_Live = new List<GameObject>();
+        private static Material s_DefaultMaterial = null;
         internal readonly List<Component> m_Components = new List<Component>();
         private Transform m_Transform = null;
         private int m_Layer = 0;

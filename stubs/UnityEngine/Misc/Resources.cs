@@ -2,7 +2,9 @@
 // A path has no file ending; the known endings of the asked type are tried in turn.
 using System;
 using System.IO;
-using System.Text;
+using GLTFast;
+using NAudio.Wave;
+using Newtonsoft.Json;
 using UnityEngine.Video;
 
 namespace UnityEngine
@@ -15,7 +17,8 @@ namespace UnityEngine
         #region Methods
         /// <summary>
         /// Loads the asset at path (relative to the Resources folder, without ending): Texture2D from .png/.jpg/
-        /// .jpeg, TextAsset from .txt/.json/.csv/.bytes, AudioClip from 16-bit PCM .wav, VideoClip from .mp4.
+        /// .jpeg, TextAsset from .txt/.json/.csv/.bytes, AudioClip from .wav, VideoClip from .mp4, GameObject from
+        /// .glb (the model's scenes under one object), Material from .json (the Material stand-in's JSON form).
         /// Null when no such file exists, it cannot be read as that type, or the type has no file form here.
         /// </summary>
         public static T Load<T>(string path) where T : Object
@@ -31,7 +34,11 @@ namespace UnityEngine
             else if (typeof(T).IsAssignableFrom(typeof(TextAsset)) && TryFind(basePath, out file, ".txt", ".json", ".csv", ".bytes"))
                 asset = new TextAsset(File.ReadAllText(file));
             else if (typeof(T).IsAssignableFrom(typeof(AudioClip)) && TryFind(basePath, out file, ".wav"))
-                asset = ReadWav(name, File.ReadAllBytes(file));
+                asset = ReadWav(name, file);
+            else if (typeof(T).IsAssignableFrom(typeof(GameObject)) && TryFind(basePath, out file, ".glb"))
+                asset = ReadModel(name, file);
+            else if (typeof(T).IsAssignableFrom(typeof(Material)) && TryFind(basePath, out file, ".json"))
+                asset = JsonConvert.DeserializeObject<Material>(File.ReadAllText(file));
             else if (typeof(T).IsAssignableFrom(typeof(VideoClip)) && TryFind(basePath, out file, ".mp4"))
                 asset = new VideoClip(file);
             if (asset != null)
@@ -52,43 +59,41 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A clip from a RIFF/WAVE file holding 16-bit PCM samples; null for any other file.
+        /// A clip of a WAV file's samples; null for a file that isn't a WAV file NAudio can read.
         /// </summary>
-        private static AudioClip ReadWav(string name, byte[] b)
+        private static AudioClip ReadWav(string name, string file)
         {
-            if (b.Length < 12 || Encoding.ASCII.GetString(b, 0, 4) != "RIFF" || Encoding.ASCII.GetString(b, 8, 4) != "WAVE")
-                return null;
-            int format = 0, channels = 0, rate = 0, bits = 0;
-            int pos = 12;
-            while (pos + 8 <= b.Length)
+            try
             {
-                string id = Encoding.ASCII.GetString(b, pos, 4);
-                int size = BitConverter.ToInt32(b, pos + 4);
-                int body = pos + 8;
-                if (size < 0)
-                    return null;
-                if (id == "fmt " && body + 16 <= b.Length)
+                using (WaveFileReader wav = new WaveFileReader(file))
                 {
-                    format = BitConverter.ToInt16(b, body);
-                    channels = BitConverter.ToInt16(b, body + 2);
-                    rate = BitConverter.ToInt32(b, body + 4);
-                    bits = BitConverter.ToInt16(b, body + 14);
-                }
-                else if (id == "data")
-                {
-                    if (format != 1 || bits != 16 || channels <= 0 || rate <= 0)
-                        return null;
-                    int count = Math.Min(size, b.Length - body) / 2 / channels * channels;
-                    float[] data = new float[count];
-                    for (int i = 0; i < count; i++)
-                        data[i] = BitConverter.ToInt16(b, body + 2 * i) / 32768f;
-                    AudioClip clip = AudioClip.Create(name, count / channels, channels, rate, false);
+                    int channels = wav.WaveFormat.Channels;
+                    float[] data = new float[wav.SampleCount * channels];
+                    int frames = wav.ToSampleProvider().Read(data) / channels;
+                    AudioClip clip = AudioClip.Create(name, frames, channels, wav.WaveFormat.SampleRate, false);
                     clip.SetData(data, 0);
                     return clip;
                 }
-                pos = body + size + (size & 1);
             }
-            return null;
+            catch (Exception e) when (e is FormatException || e is ArgumentException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// An object holding the scenes of a binary glTF file, read through the GLTFast replacement; null when the
+        /// file is no valid glTF. It stands in the scene, as the stand-in has no prefab assets.
+        /// </summary>
+        private static GameObject ReadModel(string name, string file)
+        {
+            GltfImport import = new GltfImport();
+            if (!import.LoadGltfBinary(File.ReadAllBytes(file)).Result)
+                return null;
+            GameObject model = new GameObject(name);
+            for (int i = 0; i < import.SceneCount; i++)
+                import.InstantiateSceneAsync(model.transform, i).Wait();
+            return model;
         }
         #endregion
     }

@@ -134,10 +134,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Renders the mesh of the MeshFilter on the same object.
+    /// Renders the mesh of the MeshFilter on the same object; added by script it has one empty material slot.
     /// </summary>
     public class MeshRenderer : Renderer
     {
+        private MeshRenderer()
+        {
+            sharedMaterials = new Material[1];
+        }
     }
 
     /// <summary>

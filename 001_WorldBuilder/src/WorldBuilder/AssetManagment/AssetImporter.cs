@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using GLTFast;
+using NAudio.Wave;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -165,7 +166,12 @@ namespace WorldBuilder.AssetManagment
             switch (Path.GetExtension(filename).ToLowerInvariant())
             {
                 case ".wav":
-                    samples = ReadWav(ms.ToArray(), out channels, out frequency);
+                    using (var wav = new WaveFileReader(ms))
+                    {
+                        (channels, frequency) = (wav.WaveFormat.Channels, wav.WaveFormat.SampleRate);
+                        ISampleProvider provider = wav.ToSampleProvider();
+                        samples = ReadAllSamples((buffer, offset, count) => provider.Read(buffer.AsSpan(offset, count)), channels);
+                    }
                     break;
                 case ".mp3":
                     using (var mpeg = new NLayer.MpegFile(ms))
@@ -197,58 +203,6 @@ namespace WorldBuilder.AssetManagment
             int count;
             while ((count = read(buffer, 0, buffer.Length)) > 0) samples.AddRange(new ArraySegment<float>(buffer, 0, count));
             return samples.ToArray();
-        }
-
-        /// <summary>
-        /// The interleaved samples of a RIFF/WAVE file with integer PCM (8, 16, 24 or 32 bit) or float samples.
-        /// </summary>
-        private static float[] ReadWav(byte[] b, out int channels, out int frequency)
-        {
-            if (b.Length < 12 || Encoding.ASCII.GetString(b, 0, 4) != "RIFF" || Encoding.ASCII.GetString(b, 8, 4) != "WAVE")
-                throw new InvalidDataException("Not a RIFF/WAVE file.");
-            int format = 0, bits = 0;
-            channels = frequency = 0;
-            long pos = 12;
-            while (pos + 8 <= b.Length)
-            {
-                string id = Encoding.ASCII.GetString(b, (int)pos, 4);
-                long size = BitConverter.ToUInt32(b, (int)pos + 4);
-                int body = (int)pos + 8;
-                if (id == "fmt " && body + 16 <= b.Length)
-                {
-                    format = BitConverter.ToUInt16(b, body);
-                    channels = BitConverter.ToUInt16(b, body + 2);
-                    frequency = BitConverter.ToInt32(b, body + 4);
-                    bits = BitConverter.ToUInt16(b, body + 14);
-                    // WAVE_FORMAT_EXTENSIBLE names the real format in the first two bytes of its sub format.
-                    if (format == 0xFFFE && body + 26 <= b.Length) format = BitConverter.ToUInt16(b, body + 24);
-                }
-                else if (id == "data")
-                {
-                    if (channels <= 0 || bits % 8 != 0 || bits == 0) throw new InvalidDataException("WAV file has no valid format.");
-                    int step = bits / 8;
-                    long count = Math.Min(size, b.Length - body) / (step * channels) * channels;
-                    var samples = new float[count];
-                    for (int i = 0; i < count; i++) samples[i] = ReadWavSample(b, body + i * step, format, bits);
-                    return samples;
-                }
-                pos = body + size + (size & 1);
-            }
-            throw new InvalidDataException("WAV file has no data.");
-        }
-
-        private static float ReadWavSample(byte[] b, int i, int format, int bits)
-        {
-            switch (format, bits)
-            {
-                case (1, 8): return (b[i] - 128) / 128f;
-                case (1, 16): return BitConverter.ToInt16(b, i) / 32768f;
-                case (1, 24): return (b[i] | b[i + 1] << 8 | (sbyte)b[i + 2] << 16) / 8388608f;
-                case (1, 32): return BitConverter.ToInt32(b, i) / 2147483648f;
-                case (3, 32): return BitConverter.ToSingle(b, i);
-                case (3, 64): return (float)BitConverter.ToDouble(b, i);
-                default: throw new NotSupportedException($"WAV format {format} with {bits} bit samples is not supported.");
-            }
         }
 
         /// <summary>

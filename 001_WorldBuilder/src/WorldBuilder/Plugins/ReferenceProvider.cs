@@ -11,6 +11,7 @@ using WorldBuilder.AssetManagment;
 using WorldBuilder.Core;
 using WorldBuilder.Core.Commands;
 using WorldBuilder.Core.Components;
+using WorldBuilder.Core.Gizmos;
 using WorldBuilder.Core.Localization;
 using WorldBuilder.Nodes;
 using WorldBuilder.Parameter;
@@ -67,6 +68,19 @@ namespace WorldBuilder.Plugins
             gameObject.AddComponent<AudioManager>();
             gameObject.AddComponent<CommandSystem>().ReferenceProvider = this;
             new GameObject("LogicRunner").AddComponent<LogicRunner>();
+
+            // The scene fills the gizmo spawner's serialized entries; here the start does it. Each prefab is a blank
+            // placeholder (missing art) under an inactive holder, as prefabs stay out of the scene.
+            GameObject gizmoPrefabs = new GameObject("GizmoPrefabs");
+            gizmoPrefabs.SetActive(false);
+            List<GizmoSpawner.GizmoData> gizmoData = new List<GizmoSpawner.GizmoData>();
+            foreach (Type dataComponent in new[] { typeof(LightData), typeof(AudioData) })
+            {
+                GameObject prefab = new GameObject(dataComponent.Name.Replace("Data", "Gizmo"));
+                prefab.transform.SetParent(gizmoPrefabs.transform);
+                gizmoData.Add(new GizmoSpawner.GizmoData { DataComponentType = dataComponent.FullName, Prefab = prefab });
+            }
+            typeof(GizmoSpawner).GetField("m_GizmoData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gameObject.AddComponent<GizmoSpawner>(), gizmoData);
 
             // The scene fills the colour provider's serialized document field; here the start does it.
             UIDocument document = gameObject.AddComponent<UIDocument>();
