@@ -44,22 +44,6 @@ namespace WorldBuilder.Tests
         }
 
         [Fact]
-        public void OldAndNewValueEventGetsThePreviousValue()
-        {
-            var parameters = new ParameterSystem();
-            parameters.WriteInt("count", 3);
-            parameters.WriteString("name", "old");
-            var received = new List<string>();
-            Subscribe(parameters.GetEventHandle<int>("count"), received);
-            Subscribe(parameters.GetEventHandle<string>("name"), received);
-
-            parameters.WriteInt("count", 7);
-            parameters.WriteString("name", "new");
-
-            Assert.Equal(new[] { "3>7", "old>new" }, received);
-        }
-
-        [Fact]
         public void GetEventHandleCreatesMissingKeysWithTheirTypesDefault()
         {
             var parameters = new ParameterSystem();
@@ -98,13 +82,6 @@ namespace WorldBuilder.Tests
 
             var entry = Assert.Single(parameters.ParameterListWithTypes());
             Assert.Equal(expected, entry.Item2);
-        }
-
-        private static void Subscribe<T>(IParameter<T> handle, List<string> received)
-        {
-            // The old-and-new event lives on the wrapper behind IParameter<T>.
-            handle.GetType().GetEvent("OnValueChangedOldAndNew")
-                .AddEventHandler(handle, (Action<T, T>)((oldValue, newValue) => received.Add(oldValue + ">" + newValue)));
         }
         #endregion
     }

@@ -38,15 +38,15 @@ namespace WorldBuilder.Tests
         [Fact]
         public void DemoPageIsBuiltFromTheSettingsMenuAndEachControlWorks()
         {
-            var popups = (PopupSystem)Builder.Provider.PopupSystem;
-            UIMenuPage menu = ((UIMenu)Builder.Provider.SettingsMenu).Open();
-            Button entry = menu.GetEntry("Demo Menu Entry");
+            VisualElement ui = Builder.Provider.GetComponent<UIDocument>().rootVisualElement;
+            ((UIMenu)Builder.Provider.SettingsMenu).Open();
+            Button entry = ButtonOf(ui, "Demo Menu Entry");
             Assert.Equal("Demo Menu Entry", entry.text);
             Assert.Equal("A demo of the settings page controls", entry.tooltip);
 
             entry.Click();
 
-            VisualElement page = menu.PageRoot;
+            VisualElement page = ui.Q<VisualElement>(className: "menu-page");
             Assert.Equal("Demo Settings Page", page.Q<Label>().text);
             Assert.Contains(All<Label>(page.Q<VisualElement>(className: "table-default")), l => l.text == "Localized Column Name");
             DropdownField dropdown = page.Q<DropdownField>();
@@ -59,22 +59,24 @@ namespace WorldBuilder.Tests
             foreach (string button in new[] { "Open Popup", "Secondary Button Style", "Warning Button Style" })
             {
                 ButtonOf(page, button).Click();
-                Assert.Equal("Demo Popup", popups.CurrentPopup.Q<Label>("title").text);
-                Assert.Equal("This is a demo popup.", popups.CurrentPopup.Q<Label>("text").text);
-                ButtonOf(popups.CurrentPopup, "OK").Click();
-                Assert.Null(popups.CurrentPopup);
+                VisualElement popup = ui.Q<VisualElement>(className: "popup");
+                Assert.Equal("Demo Popup", popup.Q<Label>("title").text);
+                Assert.Equal("This is a demo popup.", popup.Q<Label>("text").text);
+                ButtonOf(popup, "OK").Click();
+                Assert.Null(ui.Q<VisualElement>(className: "popup"));
             }
             ButtonOf(page, "Error Button Style").Click();
-            Assert.Equal("Error", popups.CurrentPopup.Q<Label>("title").text);
-            ButtonOf(popups.CurrentPopup, "OK").Click();
+            Assert.Equal("Error", ui.Q<VisualElement>(className: "popup").Q<Label>("title").text);
+            ButtonOf(ui.Q<VisualElement>(className: "popup"), "OK").Click();
 
             ButtonOf(page, "Help").Click();
-            Assert.Equal(ElementFactory.HELP_URL, Application.LastOpenedURL);
+            Assert.Equal("https://worldbuilder.example/help", Application.LastOpenedURL);
 
             entry.Click();
             Assert.Single(All<Label>(page), l => l.text == "Demo Settings Page");
-            ((UIMenu)Builder.Provider.SettingsMenu).Open().GetEntry("Demo Menu Entry").Click();
-            Assert.Single(All<Label>(Builder.Provider.GetComponent<UIDocument>().rootVisualElement), l => l.text == "Demo Settings Page");
+            ((UIMenu)Builder.Provider.SettingsMenu).Open();
+            ButtonOf(ui, "Demo Menu Entry").Click();
+            Assert.Single(All<Label>(ui), l => l.text == "Demo Settings Page");
         }
 
         [Fact]
@@ -136,7 +138,7 @@ namespace WorldBuilder.Tests
             };
             UIMenuPage opened = menu.Open();
 
-            opened.GetEntry("A").Click();
+            ButtonOf(opened.Root, "A").Click();
             opened.Select("B");
             menu.Close();
 
@@ -151,9 +153,10 @@ namespace WorldBuilder.Tests
             importer.SetReferenceProvider(Builder.Provider);
             importer.CreateSetupProcess();
             Builder.Run(importer.SetupProcess);
-            UIMenuPage menu = ((UIMenu)Builder.Provider.ImportersMenu).Open();
-            menu.GetEntry(importer.Entry).Click();
-            return menu.PageRoot;
+            VisualElement ui = Builder.Provider.GetComponent<UIDocument>().rootVisualElement;
+            ((UIMenu)Builder.Provider.ImportersMenu).Open();
+            ButtonOf(ui, importer.Entry).Click();
+            return ui.Q<VisualElement>(className: "menu-page");
         }
 
         private static Button ButtonOf(VisualElement root, string text)

@@ -7,8 +7,6 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UIElements;
 
-using WorldBuilder.UI;
-
 using Xunit;
 
 namespace WorldBuilder.Tests
@@ -63,7 +61,7 @@ namespace WorldBuilder.Tests
         /// </summary>
         public static void ClosePopupNaming(string file)
         {
-            VisualElement popup = ((PopupSystem)Builder.Provider.PopupSystem).CurrentPopup;
+            VisualElement popup = Builder.Provider.GetComponent<UIDocument>().rootVisualElement.Q<VisualElement>(className: "popup");
             Assert.Contains(file, popup.Q<Label>("text").text);
             popup.Q<Button>().Click();
         }

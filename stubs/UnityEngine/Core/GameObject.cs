@@ -130,7 +130,7 @@ namespace UnityEngine
         /// <summary>
         /// Deep copy of the tree: every GameObject and component, with references inside the tree remapped.
         /// </summary>
-        protected internal override Object CloneObject()
+        internal override Object CloneObject()
         {
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject copy = CloneTree(map);

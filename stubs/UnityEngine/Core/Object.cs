@@ -60,7 +60,7 @@ namespace UnityEngine
         }
 
         /// <summary>Makes the copy used by Instantiate; the default is a shallow member-wise copy.</summary>
-        protected internal virtual Object CloneObject()
+        internal virtual Object CloneObject()
         {
             return (Object)MemberwiseClone();
         }

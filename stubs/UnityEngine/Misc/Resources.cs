@@ -33,7 +33,7 @@ namespace UnityEngine
             else if (typeof(T).IsAssignableFrom(typeof(AudioClip)) && TryFind(basePath, out file, ".wav"))
                 asset = ReadWav(name, File.ReadAllBytes(file));
             else if (typeof(T).IsAssignableFrom(typeof(VideoClip)) && TryFind(basePath, out file, ".mp4"))
-                asset = new VideoClip(file);
+                asset = new VideoClip();
             if (asset != null)
                 asset.name = name;
             return asset as T;

@@ -219,7 +219,7 @@ namespace UnityEngine
         /// <summary>
         /// Copies the property dictionaries and keyword set so the clone is independent.
         /// </summary>
-        protected internal override Object CloneObject()
+        internal override Object CloneObject()
         {
             Material clone = (Material)base.CloneObject();
             clone.m_Floats = new Dictionary<string, float>(m_Floats);

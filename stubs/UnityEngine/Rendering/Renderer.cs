@@ -118,7 +118,7 @@ namespace UnityEngine
         /// <summary>
         /// The clone gets its own slot array and shares the materials; it has made no instances yet.
         /// </summary>
-        protected internal override Object CloneObject()
+        internal override Object CloneObject()
         {
             Renderer clone = (Renderer)base.CloneObject();
             clone.m_Materials = (Material[])m_Materials.Clone();

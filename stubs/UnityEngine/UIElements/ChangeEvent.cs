@@ -13,19 +13,16 @@ namespace UnityEngine.UIElements
     public class ChangeEvent<T>
     {
         #region Properties
-        /// <summary>The value before the change.</summary>
-        public T previousValue { get; }
         /// <summary>The value after the change.</summary>
         public T newValue { get; }
         #endregion
 
         #region Methods
         /// <summary>
-        /// Creates the event for a change from one value to another.
+        /// Creates the event for a change to a value.
         /// </summary>
-        public ChangeEvent(T previous, T next)
+        public ChangeEvent(T next)
         {
-            previousValue = previous;
             newValue = next;
         }
         #endregion

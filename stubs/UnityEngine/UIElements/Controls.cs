@@ -75,9 +75,8 @@ namespace UnityEngine.UIElements
             set
             {
                 if (EqualityComparer<TValueType>.Default.Equals(m_Value, value)) return;
-                var previous = m_Value;
                 SetValueWithoutNotify(value);
-                SendEvent(new ChangeEvent<TValueType>(previous, m_Value));
+                SendEvent(new ChangeEvent<TValueType>(m_Value));
             }
         }
         #endregion

@@ -18,24 +18,16 @@ namespace UnityEngine.Video
     }
 
     /// <summary>
-    /// A video file known by its path.
+    /// A video file.
     /// </summary>
     public sealed class VideoClip : Object
     {
-        #region Properties
-        /// <summary>
-        /// Path of the video file.
-        /// </summary>
-        public string originalPath { get; }
-        #endregion
-
         #region Methods
         /// <summary>
-        /// A clip for the video file at path.
+        /// A clip for a video file.
         /// </summary>
-        internal VideoClip(string path)
+        internal VideoClip()
         {
-            originalPath = path;
         }
         #endregion
     }

@@ -37,7 +37,11 @@ namespace WorldBuilder.AssetManagment
                     yield return assetImporter.CreateTempPDFImages(m_AssetFilePaths[0], (result) => imagePaths = result);
                     // An empty or failed conversion ends the process as failed with no bundle
                     // written. For slides, the error is reported through HandleProcessOutput.
-                    if (imagePaths == null || imagePaths.Count == 0) { m_Status = ProcessStatus.Failed; yield break; }
+                    if (imagePaths == null || imagePaths.Count == 0)
+                    {
+                        m_Status = ProcessStatus.Failed;
+                        yield break;
+                    }
                 }
                 else if (ending == ".ppt" || ending == ".pptx")
                 {
@@ -46,7 +50,11 @@ namespace WorldBuilder.AssetManagment
                         imagePaths = result;
                         HandleProcessOutput(imagePaths, processOutput, Path.GetFileName(m_AssetFilePaths[0]));
                     });
-                    if (imagePaths == null || imagePaths.Count == 0) { m_Status = ProcessStatus.Failed; yield break; }
+                    if (imagePaths == null || imagePaths.Count == 0)
+                    {
+                        m_Status = ProcessStatus.Failed;
+                        yield break;
+                    }
                 }
                 else if (AssetTypeUtilities.GetAssetTypeByFileEnding(ending) == AssetTypes.Image)
                 {
@@ -56,7 +64,8 @@ namespace WorldBuilder.AssetManagment
                 else
                 {
                     Debug.LogError(" File Ending " + ending + " not supported. ");
-                    m_Status = ProcessStatus.Failed; yield break;
+                    m_Status = ProcessStatus.Failed;
+                    yield break;
                 }
                 ChangeProgress(0.33f);
                 yield return null;
@@ -77,7 +86,8 @@ namespace WorldBuilder.AssetManagment
                     if (AssetTypeUtilities.GetAssetTypeByFileEnding(ending) != AssetTypes.Image)
                     {
                         Debug.LogError("All Files selected for import must be image files. One has the wrong file ending " + ending);
-                        m_Status = ProcessStatus.Failed; yield break;
+                        m_Status = ProcessStatus.Failed;
+                        yield break;
                     }
                     else imagePaths = m_AssetFilePaths;
                 }

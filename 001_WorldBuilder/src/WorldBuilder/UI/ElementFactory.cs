@@ -180,7 +180,7 @@ namespace WorldBuilder.UI
         /// <summary>
         /// The builder's help address, opened by the help button.
         /// </summary>
-        public const string HELP_URL = "https://worldbuilder.example/help";
+        private const string HELP_URL = "https://worldbuilder.example/help";
         private const string HELP_BUTTON_LABEL_KEY = "HELP_BUTTON_LABEL";
         private readonly ILocalizationSystem m_LocalizationSystem = null;
         #endregion

@@ -8,13 +8,6 @@ namespace WorldBuilder.UI
     /// </summary>
     public class PopupSystem : IPopupSystem
     {
-        #region Properties
-        /// <summary>
-        /// The popup shown, or null.
-        /// </summary>
-        public VisualElement CurrentPopup => m_CurrentPopup;
-        #endregion
-
         #region Methods
         /// <summary>
         /// Popups are shown in uiRoot.

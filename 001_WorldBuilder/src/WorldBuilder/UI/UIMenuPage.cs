@@ -12,14 +12,9 @@ namespace WorldBuilder.UI
     {
         #region Properties
         /// <summary>
-        /// The menu's element, holding the entries and PageRoot.
+        /// The menu's element, holding the entries and the page root.
         /// </summary>
         public VisualElement Root => m_Root;
-
-        /// <summary>
-        /// Where the chosen entry's page is built.
-        /// </summary>
-        public VisualElement PageRoot => m_PageRoot;
         #endregion
 
         #region Methods
@@ -44,7 +39,7 @@ namespace WorldBuilder.UI
         {
             Button entry = new Button(() => Select(id)) { text = label, tooltip = tooltip };
             entry.AddToClassList("menu-entry");
-            m_Items.Add(id, (entry, onPage));
+            m_Items.Add(id, onPage);
             m_Entries.Add(entry);
         }
 
@@ -58,19 +53,11 @@ namespace WorldBuilder.UI
         }
 
         /// <summary>
-        /// The entry button of an id, or null.
-        /// </summary>
-        public Button GetEntry(string id)
-        {
-            return m_Items.TryGetValue(id, out var item) ? item.Entry : null;
-        }
-
-        /// <summary>
-        /// Chooses an entry: the previous one's callback gets false, then this one's true, with PageRoot.
+        /// Chooses an entry: the previous one's callback gets false, then this one's true, with the page root.
         /// </summary>
         public void Select(string id)
         {
-            Action<bool, VisualElement> onPage = m_Items[id].OnPage;
+            Action<bool, VisualElement> onPage = m_Items[id];
             Deselect();
             m_Selected = id;
             onPage?.Invoke(true, m_PageRoot);
@@ -82,7 +69,7 @@ namespace WorldBuilder.UI
         internal void Deselect()
         {
             if (m_Selected == null) return;
-            Action<bool, VisualElement> onPage = m_Items[m_Selected].OnPage;
+            Action<bool, VisualElement> onPage = m_Items[m_Selected];
             m_Selected = null;
             onPage?.Invoke(false, m_PageRoot);
         }
@@ -93,7 +80,7 @@ namespace WorldBuilder.UI
         private readonly VisualElement m_Root = null;
         private readonly VisualElement m_Entries = new VisualElement();
         private readonly VisualElement m_PageRoot = new VisualElement();
-        private readonly Dictionary<string, (Button Entry, Action<bool, VisualElement> OnPage)> m_Items = new Dictionary<string, (Button, Action<bool, VisualElement>)>();
+        private readonly Dictionary<string, Action<bool, VisualElement>> m_Items = new Dictionary<string, Action<bool, VisualElement>>();
         private string m_Selected = null;
         #endregion
     }
