@@ -40,7 +40,7 @@ namespace UnityEngine
             else if (typeof(T).IsAssignableFrom(typeof(Material)) && TryFind(basePath, out file, ".json"))
                 asset = JsonConvert.DeserializeObject<Material>(File.ReadAllText(file));
             else if (typeof(T).IsAssignableFrom(typeof(VideoClip)) && TryFind(basePath, out file, ".mp4"))
-                asset = new VideoClip(file);
+                asset = new VideoClip();
             if (asset != null)
                 asset.name = name;
             return asset as T;
