@@ -33,11 +33,6 @@ namespace Daltavio.Processes
         /// The current status.
         /// </summary>
         public ProcessStatus Status => m_Status;
-
-        /// <summary>
-        /// The last progress value reported through ChangeProgress.
-        /// </summary>
-        public float Progress => m_Progress;
         #endregion
 
         #region Events

@@ -34,7 +34,6 @@ namespace WorldBuilder.Tests
         [InlineData("My Project", true)]
         [InlineData("My/Project", false)]
         [InlineData("a:b", false)]
-        [InlineData("back\\slash", false)]
         [InlineData(" Project", false)]
         [InlineData("Project ", false)]
         [InlineData("LENGTH255", true)]

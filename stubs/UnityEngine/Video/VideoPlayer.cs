@@ -22,14 +22,6 @@ namespace UnityEngine.Video
     /// </summary>
     public sealed class VideoClip : Object
     {
-        #region Methods
-        /// <summary>
-        /// A clip for a video file.
-        /// </summary>
-        internal VideoClip()
-        {
-        }
-        #endregion
     }
 
     /// <summary>
