@@ -60,7 +60,7 @@ namespace WorldBuilder.Core.Components
 
             // Falls back to the English text and then to the key.
             if (string.IsNullOrEmpty(text))
-                text = m_TextLibrary[key][Math.Max(0, m_Languages.FindIndex(l => l.Key == "english"))];
+                text = m_TextLibrary[key][GetEnglishIndex()];
 
             if (string.IsNullOrEmpty(text))
                 text = key;
@@ -218,6 +218,11 @@ namespace WorldBuilder.Core.Components
             }
 
             // With no matching language column the English text is used (the first column before the headers are read).
+            return GetEnglishIndex();
+        }
+
+        private int GetEnglishIndex()
+        {
             return Math.Max(0, m_Languages.FindIndex(l => l.Key == "english"));
         }
 
