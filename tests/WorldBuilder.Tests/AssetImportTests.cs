@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -7,6 +8,7 @@ using System.Linq;
 using UnityEngine;
 
 using WorldBuilder.AssetManagment;
+using WorldBuilder.AssetManagment.Processes;
 
 using Xunit;
 
@@ -151,6 +153,31 @@ namespace WorldBuilder.Tests
             Assert.All(files, file => Assert.False(File.Exists(file)));
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AConverterWritingMuchRunsToItsEndAndOneThatCannotStartEndsToo(bool exists)
+        {
+            // The converter writes more than a pipe holds before it exits.
+            string converter = Path.Combine(m_Folder, "convert.sh");
+            if (exists)
+            {
+                File.WriteAllText(converter, "#!/bin/sh\nhead -c 300000 /dev/zero | tr '\\0' a\n");
+                File.SetUnixFileMode(converter, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            }
+            var process = new ConversionProcess(converter, Path.Combine(m_Folder, "out"));
+
+            Builder.CaptureLog(() =>
+            {
+                process.Start();
+                TestMedia.Pace(process.IsFinished);
+            });
+
+            string output = Path.Combine(m_Folder, "process_output.txt");
+            Assert.Equal(exists, File.Exists(output));
+            if (exists) Assert.Equal(new string('a', 300000), File.ReadAllText(output).TrimEnd());
+        }
+
         /// <summary>
         /// Imports the paths and waits for the import callback; the id it got, or null.
         /// </summary>
@@ -181,5 +208,21 @@ namespace WorldBuilder.Tests
         private readonly Guid m_Id = Guid.NewGuid();
         private string Bundle => AssetFileHelper.GenerateAssetFilePath(m_Folder, m_Id);
         #endregion
+
+        /// <summary>
+        /// Runs its file as the converter and waits while it runs.
+        /// </summary>
+        private class ConversionProcess : AssetImportProcess
+        {
+            public ConversionProcess(string converter, string outputPath) : base(converter, outputPath)
+            {
+            }
+
+            protected override IEnumerator ProcessFunc()
+            {
+                RunCLConversion(m_FilePath, "");
+                yield return new WaitUntil(() => !IsCLConversionRunning());
+            }
+        }
     }
 }

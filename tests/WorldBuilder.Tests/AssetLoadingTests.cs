@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -86,10 +87,11 @@ namespace WorldBuilder.Tests
         public void AnImageSequenceLoadsItsFramesInEntryOrder()
         {
             var frames = Assert.IsType<List<TextureFrame>>(Load(AssetTypes.ImageSequence,
-                ("b.png", TwoColourPng(4, 2, Color.red, Color.red)), ("a.png", TwoColourPng(2, 4, Color.green, Color.green))).GetObject());
+                ("b.png", TwoColourPng(4, 2, Color.red, Color.red)), ("a.png", TwoColourPng(2, 4, Color.green, Color.green)),
+                ("one/", new byte[0]), ("two/", new byte[0]), ("two/a.png", TwoColourPng(3, 3, Color.red, Color.red))).GetObject());
 
-            Assert.Equal(new[] { "b.png", "a.png" }, frames.Select(f => f.Texture.name));
-            Assert.Equal(new[] { 4, 2 }, frames.Select(f => f.Texture.width));
+            Assert.Equal(new[] { "b.png", "a.png", "two/a.png" }, frames.Select(f => f.Texture.name));
+            Assert.Equal(new[] { 4, 2, 3 }, frames.Select(f => f.Texture.width));
         }
 
         [Theory]
@@ -210,6 +212,20 @@ namespace WorldBuilder.Tests
 
             Assert.False(asset.IsLoaded);
             Assert.False(loaded);
+        }
+
+        [Fact]
+        public void AFailedDownloadLeavesTheAssetNotDownloaded()
+        {
+            var process = new FailingDownload();
+            var asset = new Asset(null, MetaData(AssetTypes.Image), null, downloadProcess: process);
+            bool downloaded = false;
+            asset.OnAssetDownloaded += a => downloaded = true;
+
+            asset.Download();
+            Builder.StepUntil(process.IsFinished);
+
+            Assert.False(asset.IsDownloaded || downloaded);
         }
 
         [Theory]
@@ -378,5 +394,21 @@ namespace WorldBuilder.Tests
         #region Fields
         private readonly string m_Folder = Directory.CreateTempSubdirectory("AssetLoadingTests").FullName;
         #endregion
+
+        /// <summary>
+        /// A download that fails.
+        /// </summary>
+        private class FailingDownload : DownloadAssetProcessBase
+        {
+            public FailingDownload() : base(null)
+            {
+            }
+
+            protected override IEnumerator ProcessFunc()
+            {
+                m_Status = ProcessStatus.Failed;
+                yield break;
+            }
+        }
     }
 }

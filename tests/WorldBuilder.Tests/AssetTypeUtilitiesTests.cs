@@ -26,8 +26,7 @@ namespace WorldBuilder.Tests
         {
             Assert.Equal(placed, AssetTypeUtilities.CanBePlaced(type));
             Assert.Equal(applied, AssetTypeUtilities.CanBeApplied(type));
-            // CanBeInASlot checks Placable, as CanBePlaced does.
-            Assert.Equal(placed, AssetTypeUtilities.CanBeInASlot(type));
+            Assert.Equal(fixedSlot || dynamicSlot, AssetTypeUtilities.CanBeInASlot(type));
             Assert.Equal(fixedSlot, AssetTypeUtilities.CanBeInAFixedSlot(type));
             Assert.Equal(dynamicSlot, AssetTypeUtilities.CanBeInADynamicSlot(type));
         }

@@ -81,8 +81,12 @@ namespace WorldBuilder.Tests
 
             var restored = Restore(button);
             Assert.Equal(blue, Pixel(Part<SpriteRenderer>(restored, "BottomRenderer")));
+            Sprite deactivated = Part<SpriteRenderer>(restored, "BottomRenderer").sprite;
+            Texture2D deactivatedTexture = deactivated.texture;
             restored.ChangeIsActive(true);
             Assert.Equal(restored.NormalColor, Pixel(Part<SpriteRenderer>(restored, "BottomRenderer")));
+            Engine.Step();
+            Assert.True(deactivated == null && deactivatedTexture == null); // the earlier colour's are released
         }
 
         [Theory]

@@ -109,6 +109,19 @@ namespace WorldBuilder.Tests
         }
 
         [Fact]
+        public void ASpeakerSavedWithoutAClipRestoresWithItsSignals()
+        {
+            var audio = New("Speaker").AddComponent<AudioData>();
+            var volume = Signal<FloatSignal>("Speaker volume");
+            audio.VolumeSignalConnector.AddIncoming(volume.Id);
+
+            var source = Reload(audio.gameObject).GetComponent<AudioSource>();
+
+            volume.ChangeValue(0.25f);
+            Assert.Equal(0.25f, source.volume);
+        }
+
+        [Fact]
         public void StopCallbackRunsOnceWhenPlaybackEnds()
         {
             AudioData audio = Speaker(out _);

@@ -300,7 +300,9 @@ namespace WorldBuilder.Tests
             GameObject lamp = Lamp("Lamp");
             ObjectIdentifierData lampIdentity = Identity(lamp);
             // Index paths start at the object itself: [0, 1] is the lamp's second child.
-            lamp.AddComponent<VisualObjectData>().SetExposedChildrenIndexPaths(new List<int[]> { new[] { 0, 1 } });
+            lamp.AddComponent<VisualObjectData>().SetExposedChildrenIndexPaths(new List<int[]> { new[] { 0, 0 }, new[] { 0, 1 } });
+            GameObject.Destroy(lamp.transform.GetChild(0).GetComponent<VisibilityData>());
+            Engine.Step();
             GameObject shade = lamp.transform.GetChild(1).gameObject;
             var shadeIdentity = shade.GetComponent<ObjectIdentifierData>();
             Guid shadeGuid = shadeIdentity.Guid;
@@ -311,29 +313,54 @@ namespace WorldBuilder.Tests
             Assert.NotNull(shade.GetComponent<TransformData>());
             shade.GetComponent<VisibilityData>().ChangeVisibility(false);
 
-            GameObject restoredShade = Reload(lamp, Lamp("Restored")).transform.GetChild(1).gameObject;
+            GameObject restored = Reload(lamp, Lamp("Restored"));
+            GameObject restoredShade = restored.transform.GetChild(1).gameObject;
 
             Assert.Equal(shadeGuid, restoredShade.GetComponent<ObjectIdentifierData>().Guid);
             Assert.True(restoredShade.GetComponent<ObjectIdentifierData>().IsExposedChild);
             Assert.False(restoredShade.activeSelf);
+            Assert.True(restored.transform.GetChild(0).gameObject.activeSelf); // its visibility component was gone
         }
 
         [Fact]
-        public void TransformIsSavedInWorldSpaceAndPutBack()
+        public void ClearedOrRemovedExposedPathsTakeTheirGuidsAlong()
+        {
+            GameObject lamp = Lamp("Lamp");
+            ObjectIdentifierData identity = Identity(lamp);
+            identity.AddExposedChildPath(new List<int> { 0, 0, 0 });
+            identity.ClearExposedChildPaths();
+            identity.AddExposedChildPath(new List<int> { 0, 0 });
+            identity.AddExposedChildPath(new List<int> { 0, 1 });
+            identity.RemoveExposedChildPath(identity.ExposedChildPaths[0]);
+            Guid shadeGuid = lamp.transform.GetChild(1).GetComponent<ObjectIdentifierData>().Guid;
+
+            GameObject restored = Reload(lamp, Lamp("Restored"));
+
+            Assert.Equal(shadeGuid, restored.transform.GetChild(1).GetComponent<ObjectIdentifierData>().Guid);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // as an exposed child is, under its parent
+        public void TransformIsSavedInWorldSpaceAndPutBack(bool restoredUnderTheShelf)
         {
             GameObject box = New("Box");
-            box.transform.SetParent(New("Shelf", new Vector3(0f, 1f, 0f)).transform, false);
+            GameObject shelf = New("Shelf", new Vector3(0f, 1f, 0f));
+            shelf.transform.localScale = new Vector3(2f, 2f, 2f);
+            box.transform.SetParent(shelf.transform, false);
             var data = box.AddComponent<TransformData>();
             data.ChangePosition(new Vector3(2f, 3f, 4f));
             data.ChangeRotation(new Vector3(0f, 90f, 0f));
-            data.ChangeScale(new Vector3(2f, 2f, 2f));
+            data.ChangeScale(new Vector3(1.5f, 1.5f, 1.5f));
             box.transform.position = new Vector3(5f, 3f, 4f); // moved directly, as the move gizmo does
+            GameObject target = New("Restored");
+            if (restoredUnderTheShelf) target.transform.SetParent(shelf.transform, false);
 
-            Transform restored = Reload(box).transform;
+            Transform restored = Reload(box, target).transform;
 
             AssertClose(new Vector3(5f, 3f, 4f), restored.position);
             AssertClose(new Vector3(0f, 90f, 0f), restored.rotation.eulerAngles);
-            AssertClose(new Vector3(2f, 2f, 2f), restored.localScale);
+            AssertClose(new Vector3(3f, 3f, 3f), restored.lossyScale);
         }
 
         [Theory]
@@ -436,6 +463,21 @@ namespace WorldBuilder.Tests
             gravity.ChangeValue(true);
             Assert.True(body.useGravity);
             Assert.True(target.GetComponent<VisualObjectData>().HasGravity);
+        }
+
+        [Fact]
+        public void GravitySignalReachesARestoredObjectWithoutABody()
+        {
+            GameObject statue = New("Statue");
+            var visual = statue.AddComponent<VisualObjectData>();
+            visual.SetGravity(false);
+            var gravity = Signal<BoolSignal>("Statue gravity");
+            visual.HasGravitySignalConnector.AddIncoming(gravity.Id);
+
+            var restored = Reload(statue).GetComponent<VisualObjectData>();
+            gravity.ChangeValue(true);
+
+            Assert.True(restored.HasGravity);
         }
 
         [Fact]

@@ -123,6 +123,20 @@ namespace WorldBuilder.Tests
             Assert.Same(frames[1].Texture, Shown(restored));
         }
 
+        [Fact]
+        public void ImageCollectionSavedWithoutAnAssetRestoresWithItsSignals()
+        {
+            var autoPlay = Signal<BoolSignal>();
+            var screen = NewObject().AddComponent<ImageCollectionScreenData>();
+            screen.AutoPlaySignalConnector.AddIncoming(autoPlay.Id);
+            screen.SetAutoPlay(false);
+
+            var restored = Restore(screen);
+
+            autoPlay.ChangeValue(true);
+            Assert.True(restored.AutoPlay);
+        }
+
         [Theory]
         [InlineData(true, true, 0)]
         [InlineData(false, true, 2)]
@@ -140,8 +154,10 @@ namespace WorldBuilder.Tests
             Assert.Same(frames[last].Texture, Shown(screen));
         }
 
-        [Fact]
-        public void VideoScreenPlaysItsAssetThroughSignalsAndItsIndicatorFollowsTheFrame()
+        [Theory]
+        [InlineData(0f)]
+        [InlineData(90f)] // the bar lies along the turned screen
+        public void VideoScreenPlaysItsAssetThroughSignalsAndItsIndicatorFollowsTheFrame(float turn)
         {
             var play = Signal<BoolSignal>();
             var pause = Signal<BoolSignal>();
@@ -154,21 +170,23 @@ namespace WorldBuilder.Tests
             screen.IsPlayingSignalConnector.AddOutgoing(isPlaying.Id);
             screen.SetAsset(AddAsset(AssetTypes.Video, VideoPath));
 
-            var restored = Restore(screen, NewVideoObject());
+            GameObject target = NewVideoObject();
+            target.transform.rotation = Quaternion.Euler(0f, turn, 0f);
+            var restored = Restore(screen, target);
             Assert.Equal(0.8f, restored.Height, 4);
             var indicator = Part<Transform>(restored, "TimeIndicator");
             play.ChangeValue(true);
             Engine.Step(0.5f);
             Assert.True(isPlaying.Value);
             Engine.Step(0f);
-            Assert.Equal(0.8f, indicator.position.x, 4);
+            Assert.Equal(0.8f, target.transform.InverseTransformPoint(indicator.position).x, 4);
 
             pause.ChangeValue(true);
             Engine.Step();
             Assert.False(isPlaying.Value);
-            Assert.Equal(0.8f, indicator.position.x, 4);
+            Assert.Equal(0.8f, target.transform.InverseTransformPoint(indicator.position).x, 4);
             stop.ChangeValue(true);
-            Assert.Equal(0.016f, indicator.position.x, 4);
+            Assert.Equal(0.016f, target.transform.InverseTransformPoint(indicator.position).x, 4);
         }
 
         [Theory]

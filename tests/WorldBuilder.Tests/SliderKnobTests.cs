@@ -90,6 +90,9 @@ namespace WorldBuilder.Tests
             knob.ChangeObjectGuid(lamp.Guid, out error);
             Assert.Null(error);
             Assert.Equal(new Vector3(2f, 0f, 0f), knob.transform.position);
+            knob.ChangeModelSource(ValueInteractableData.ModelSources.Object); // chosen again, the lamp stays
+            Engine.Step();
+            Assert.True(lamp != null && lamp.transform.parent == Part<Transform>(knob, "Visuals"));
             knob.ChangeValue(1f);
             Assert.Equal(90f, Angle(lamp.transform.localEulerAngles.y), 3);
 

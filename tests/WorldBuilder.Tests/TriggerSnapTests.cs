@@ -102,6 +102,25 @@ namespace WorldBuilder.Tests
             Assert.True(HologramShown(field));
         }
 
+        [Fact]
+        public void AnObjectSnapsIntoAFieldWhoseHologramIsBeingRebuilt()
+        {
+            SnapFieldData field = Field(new Vector3(680f, 0f, 0f), f => { });
+            GameObject ball = Ball("Ball", new Vector3(660f, 0f, 0f));
+
+            string log = Builder.CaptureLog(() =>
+            {
+                field.ChangeSnapFieldType(field.SnapFieldType); // the hologram is set again in the next frame
+                ball.transform.position = new Vector3(680.05f, 0f, 0f);
+                Engine.Step();
+                ball.transform.position = new Vector3(660f, 0f, 0f);
+                Engine.Step();
+            });
+
+            Assert.True(ball.GetComponent<Rigidbody>().isKinematic); // an exit directly after the snap is ignored
+            Assert.DoesNotContain("Exception", log);
+        }
+
         [Theory]
         [InlineData(SnapFieldTypes.Zone, SnapBehaviors.All, "", "", true, true)]
         [InlineData(SnapFieldTypes.Zone, SnapBehaviors.All, "", "", false, false)]

@@ -132,10 +132,12 @@ namespace WorldBuilder.AssetManagment
         {
             if (m_IsDownloaded) return;
             if (m_DownloadProcess == null) return;
+            if (m_DownloadProcess.Status != Process.ProcessStatus.NotStarted) return;
 
-            // Download is marked done whatever status the process finishes with.
+            // Download is marked done only when the process succeeds.
             m_DownloadProcess.onFinished += (status) =>
             {
+                if (status != Process.ProcessStatus.Success) return;
                 m_IsDownloaded = true;
                 OnAssetDownloaded?.Invoke(this);
             };

@@ -65,12 +65,12 @@ namespace WorldBuilder.AssetManagment
         /// <param name="filePaths">The paths of the files to add to the archive</param>
         public static void Create(string path, string[] filePaths)
         {
+            // A missing file or a wrong ending returns before any archive is written.
+            if (!path.EndsWith(FILE_ENDING) || !filePaths.All(File.Exists)) return;
             using (ZipArchive archive = ZipFile.Open(path, ZipArchiveMode.Create))
             {
                 foreach (string filePath in filePaths)
                 {
-                    // One missing file or a wrong ending stops adding; files added before it stay
-                    // in the archive.
                     if (!File.Exists(filePath) || !path.EndsWith(FILE_ENDING)) return;
                     archive.CreateEntryFromFile(filePath, Path.GetFileName(filePath));
                 }

@@ -59,10 +59,9 @@ namespace WorldBuilder.AssetManagment
         private static string[] m_InternalModel3DFileTypes = new string[1] { "glb"};
         private static string[] m_InternalSkyboxTypes = new string[3] { "jpg", "png", "hdr" };
         /// <summary>
-        /// This checks Placable, exactly as CanBePlaced does, not a slot flag. So Script and
-        /// Prototype return false here even though they have slot flags.
+        /// True when the kind has either slot flag, fixed or dynamic.
         /// </summary>
-        public static bool CanBeInASlot(AssetTypes assetType) => HasSetting(AssetTypeSettings.Placable, m_SettingsByAssetType[assetType]);
+        public static bool CanBeInASlot(AssetTypes assetType) => HasSetting(AssetTypeSettings.FixedSlot | AssetTypeSettings.DynamicSlot, m_SettingsByAssetType[assetType]);
         public static bool CanBeInAFixedSlot(AssetTypes assetType) => HasSetting(AssetTypeSettings.FixedSlot, m_SettingsByAssetType[assetType]);
         public static bool CanBeInADynamicSlot(AssetTypes assetType) => HasSetting(AssetTypeSettings.DynamicSlot, m_SettingsByAssetType[assetType]);
 

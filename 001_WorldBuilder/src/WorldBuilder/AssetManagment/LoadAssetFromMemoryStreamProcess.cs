@@ -214,12 +214,15 @@ namespace WorldBuilder.AssetManagment
                     }
                     else
                     {
-                        // If the texture is not loaded yet, it is attached once loading finishes.
-                        // The handler is never removed.
-                        textureAsset.OnAssetLoaded += (asset) =>
+                        // If the texture is not loaded yet, it is attached once loading finishes;
+                        // the handler then removes itself.
+                        Action<Asset> onTextureLoaded = null;
+                        onTextureLoaded = (asset) =>
                         {
+                            textureAsset.OnAssetLoaded -= onTextureLoaded;
                             ApplyTextureAssetToMaterial(material, textureAsset);
                         };
+                        textureAsset.OnAssetLoaded += onTextureLoaded;
                         textureAsset.Load();
                     }
                 }

@@ -84,6 +84,8 @@ namespace WorldBuilder.AssetManagment
                     // Iterate through each entry in the zip archive
                     foreach (var entry in zipStream.Entries)
                     {
+                        // Folder entries have an empty name and hold no data.
+                        if (string.IsNullOrEmpty(entry.Name)) continue;
                         // Open the current entry
                         using (var entryStream = entry.Open())
                         {
@@ -97,11 +99,11 @@ namespace WorldBuilder.AssetManagment
                             memoryStream.Position = 0; // Reset position to beginning
 
                             // Add the memory stream to the list
-                            fileMemoryStreams.Add(entry.Name, memoryStream);
+                            fileMemoryStreams.Add(entry.FullName, memoryStream);
                         }
                     }
-                    // Entries are keyed by Name without folder parts, so two entries with the same
-                    // name in different folders make Add throw.
+                    // Entries are keyed by their full name, so same-named files in different
+                    // folders are both kept.
                     var loadAssetFromMemoryStreamProcess = new LoadAssetFromMemoryStreamProcess(m_Asset.MetaData.Id.ToString(), fileMemoryStreams, m_Asset.MetaData.AssetType, m_ReferenceProvider, m_Asset.LocalAssetPath);
                     loadAssetFromMemoryStreamProcess.Start();
                     yield return new UnityEngine.WaitUntil(() => loadAssetFromMemoryStreamProcess.IsFinished());

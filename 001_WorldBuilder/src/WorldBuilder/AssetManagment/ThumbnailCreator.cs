@@ -356,7 +356,8 @@ namespace WorldBuilder.AssetManagment
             int newWidth = Mathf.RoundToInt(originalWidth * aspectRatio);
             int newHeight = Mathf.RoundToInt(originalHeight * aspectRatio);
 
-            Texture2D resizedTexture = new Texture2D(newWidth, newHeight, originalTexture.format, false);
+            // An uncompressed format, since pixels cannot be written into a compressed one.
+            Texture2D resizedTexture = new Texture2D(newWidth, newHeight, TextureFormat.RGBA32, false);
             resizedTexture.filterMode = FilterMode.Bilinear;
             resizedTexture.wrapMode = TextureWrapMode.Clamp;
 

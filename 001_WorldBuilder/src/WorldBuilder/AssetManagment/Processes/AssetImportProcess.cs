@@ -53,7 +53,7 @@ namespace WorldBuilder.AssetManagment.Processes
 
         /// <summary>
         /// Runs the converter without a window and creates the output folder first. If starting
-        /// fails, the running flag may stay true.
+        /// fails, the error is logged and the running flag is cleared.
         /// </summary>
         protected void RunCLConversion(string appPath, string args)
         {
@@ -79,18 +79,24 @@ namespace WorldBuilder.AssetManagment.Processes
                 string appDirectory = Path.GetDirectoryName(appPath);
                 string outputFilePath = Path.Combine(appDirectory, "process_output.txt");
 
-                
+                // Output is collected while the converter runs, so a large output cannot fill the
+                // pipe and stall it.
+                System.Text.StringBuilder output = new System.Text.StringBuilder();
+                System.Text.StringBuilder error = new System.Text.StringBuilder();
+                convertionProcess.OutputDataReceived += (obj, e) => { if (e.Data != null) output.AppendLine(e.Data); };
+                convertionProcess.ErrorDataReceived += (obj, e) => { if (e.Data != null) error.AppendLine(e.Data); };
+
                 //On App finished
                 convertionProcess.Exited += (obj, e) =>
                 {
-                    // Output is read only once the process ends; a large output can fill the pipe
-                    // and stall the converter before it exits.
-                    string output = convertionProcess.StandardOutput.ReadToEnd();
+                    // Waits until the collected output is complete.
+                    convertionProcess.WaitForExit();
 
-                    File.WriteAllText(outputFilePath, output);
-                    File.AppendAllText(outputFilePath, convertionProcess.StandardError.ReadToEnd());
+                    File.WriteAllText(outputFilePath, output.ToString());
+                    File.AppendAllText(outputFilePath, error.ToString());
 
-                    Debug.Log(output);
+                    Debug.Log(output.ToString());
+                    convertionProcess.Dispose();
                     m_IsCLConversionRunning = false;
                 };
 
@@ -98,11 +104,14 @@ namespace WorldBuilder.AssetManagment.Processes
                 m_IsCLConversionRunning = true;
                 //Start the process
                 convertionProcess.Start();
+                convertionProcess.BeginOutputReadLine();
+                convertionProcess.BeginErrorReadLine();
 
             }
             catch (System.Exception e)
             {
                 Debug.LogError("An error occurred while converting file: " + e.Message + "\nPath: " + m_FilePath);
+                m_IsCLConversionRunning = false;
             }
         }
         /// <summary>

@@ -80,9 +80,9 @@ namespace WorldBuilder.Core.Components
 
         public override void AfterDeserialization()
         {
-            // Guid.Parse throws on a null or malformed m_AssetGuid, so a saved component with no
-            // asset assigned fails here before any connector below is set up.
-            SetAsset(System.Guid.Parse(m_AssetGuid));
+            // A saved component with no asset assigned keeps its connectors below.
+            if (System.Guid.TryParse(m_AssetGuid, out System.Guid assetGuid))
+                SetAsset(assetGuid);
             
             m_IsPlayingSignalConnector.Setup();
             // The last value is seeded from the live source so the first Update does not send a

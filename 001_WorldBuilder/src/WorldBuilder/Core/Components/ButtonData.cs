@@ -818,6 +818,12 @@ namespace WorldBuilder.Core.Components
             float pixelHeight = texture.height;
             float pixelMax = Mathf.Max(pixelWidth, pixelHeight);
 
+            // The previous colour's sprite and texture are released, since every change makes new ones.
+            if (m_BottomSpriteRenderer.sprite != null)
+            {
+                Destroy(m_BottomSpriteRenderer.sprite.texture);
+                Destroy(m_BottomSpriteRenderer.sprite);
+            }
             m_BottomSpriteRenderer.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
                 new Vector2(0.5f, 0.5f), pixelMax);
         }
@@ -1204,9 +1210,13 @@ namespace WorldBuilder.Core.Components
             // Align the model in writing depth with its collider
             AlignModelWithColliderToReference((MeshCollider)m_Collider, m_ModelTop, m_Base);
 
-            // If the bottom model already exists, then place it next
+            // If the bottom model already exists, then place it next, with the offset that waited
+            // for both models
             if (m_ModelBottom != null)
+            {
                 m_ModelBottom.gameObject.SetActive(true);
+                ChangeUserPositionOffsetModelBottom(m_UserPositionOffsetModelBottom);
+            }
         }
 
         /// <summary>
@@ -1310,6 +1320,11 @@ namespace WorldBuilder.Core.Components
 
             // Store the local offset position => required in case that the local offset position  (by user) is to be changed later
             m_ModelBottomLocalPosition = m_ModelBottom.localPosition;
+
+            // The user scale factor and offset are applied once the model is in place, since an
+            // imported model can arrive after the callers have moved on.
+            ChangeUserScaleFactorModelBottom(m_UserScaleFactorModelBottom);
+            ChangeUserPositionOffsetModelBottom(m_UserPositionOffsetModelBottom);
         }
 
 
@@ -1406,8 +1421,8 @@ namespace WorldBuilder.Core.Components
             m_UserRotationModelBottom = rotation;
             SetModelBottom(m_ModelBottomAssetGuid);
             // Reloading resets the bottom model's stored scale and position, so the user scale
-            // factor and offset are reapplied. Because the load is not awaited, they only take
-            // effect if the model is already in place.
+            // factor and offset are reapplied. A model that arrives later gets them when it is
+            // placed.
             ChangeUserScaleFactorModelBottom(m_UserScaleFactorModelBottom);
             ChangeUserPositionOffsetModelBottom(m_UserPositionOffsetModelBottom);
         }

@@ -21,7 +21,7 @@ namespace WorldBuilder.Core.Components
         public const int TELEPORT_LAYER = 31;
         public const int INTERACTABLE_LAYER = 28;
 
-        public const int INTERACTION_DEFAULT_LAYER = 0; // Ray layer after INTERACTABLE_LAYER
+        public const int INTERACTION_DEFAULT_LAYER = 29; // Ray layer after INTERACTABLE_LAYER
 
         public const int PLAYER_LAYER = 30;
 
@@ -35,7 +35,7 @@ namespace WorldBuilder.Core.Components
         public enum LayerCategory
         {
             Default = DEFAULT_LAYER,
-            Panel = 29
+            Panel = 25
         }
 
         /// <summary>

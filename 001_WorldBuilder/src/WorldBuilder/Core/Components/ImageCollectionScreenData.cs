@@ -72,12 +72,12 @@ namespace WorldBuilder.Core.Components
             base.AfterDeserialization();
 
             // Retrieving the TextureFrames just has the benefit of being a ShallowAsset
-            var textureFrames = GetObjectFromAssetGuid<List<TextureFrame>>(m_AssetGuidAsString);
+            var textureFrames = string.IsNullOrEmpty(m_AssetGuidAsString) ? null : GetObjectFromAssetGuid<List<TextureFrame>>(m_AssetGuidAsString);
             // SetImages returns early on null, which leaves any earlier frames in place.
             SetImages(textureFrames, 0);
 
-            // Guid.Parse throws when the stored string is null or malformed.
-            m_AssetGuid = Guid.Parse(m_AssetGuidAsString);
+            // A screen saved before any asset was assigned keeps the empty guid.
+            Guid.TryParse(m_AssetGuidAsString, out m_AssetGuid);
 
             // Removing before adding keeps one subscription even if AfterDeserialization runs more
             // than once.

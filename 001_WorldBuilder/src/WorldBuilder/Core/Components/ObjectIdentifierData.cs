@@ -88,18 +88,20 @@ namespace WorldBuilder.Core.Components
             if(this != null && this.gameObject != null && string.IsNullOrEmpty(m_ObjectName))
                 m_ObjectName = this.gameObject.name;
 
-            // A child without VisibilityData adds no entry, which shifts later entries against
-            // their paths.
+            // A child that is missing or has no VisibilityData counts as visible, so every path
+            // keeps its own entry.
             m_ExposedChildrenVisibilities = new List<bool>();
             for (int i = 0; i < ExposedChildPaths.Count; i++)
             {
+                bool isVisible = true;
                 GameObject exposedGameObject = GetExposedChildById(m_ExposedChildGuids[i]);
                 if(exposedGameObject != null)
                 {
                     VisibilityData visibilityData = exposedGameObject.GetComponent<VisibilityData>();
                     if(visibilityData != null)
-                        m_ExposedChildrenVisibilities.Add(exposedGameObject.GetComponent<VisibilityData>().IsVisible);
+                        isVisible = exposedGameObject.GetComponent<VisibilityData>().IsVisible;
                 }
+                m_ExposedChildrenVisibilities.Add(isVisible);
             }
         }
 
@@ -186,13 +188,18 @@ namespace WorldBuilder.Core.Components
 
         public void RemoveExposedChildPath(List<int> path)
         {
-            // Removes by reference only, and leaves the guid list untouched.
-            m_ExposedChildPaths.Remove(path);
+            // Removes by reference only, together with the path's guid.
+            int index = m_ExposedChildPaths.IndexOf(path);
+            if (index < 0)
+                return;
+            m_ExposedChildPaths.RemoveAt(index);
+            m_ExposedChildGuids.RemoveAt(index);
         }
 
         public void ClearExposedChildPaths()
         {
             m_ExposedChildPaths.Clear();
+            m_ExposedChildGuids.Clear();
         }
 
         public void AddTag(string tag)

@@ -58,8 +58,8 @@ public class SliderData : ValueInteractableData
     {
       base.AfterDeserialization();
 
-      // A coroutine cannot start on an inactive object, so the restart is skipped there.
-      if(gameObject.activeSelf)
+      // A coroutine cannot start on an object inactive in the hierarchy, so the restart is skipped there.
+      if(gameObject.activeInHierarchy)
         StartCoroutine(RestartSliderCoroutine());
     }
 

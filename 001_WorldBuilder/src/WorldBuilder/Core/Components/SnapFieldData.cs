@@ -217,6 +217,7 @@ namespace WorldBuilder.Core.Components
             rigidbody.useGravity = false;
             rigidbody.linearVelocity = Vector3.zero;
             rigidbody.angularVelocity = Vector3.zero;
+            m_OccupyingObject.RigidbodyKinematicStateBeforeSnap = rigidbody.isKinematic;
             rigidbody.isKinematic = true;
 
             m_OnTriggerEnterAction?.Invoke();
@@ -448,6 +449,7 @@ namespace WorldBuilder.Core.Components
                 else
                 {
                     Debug.LogError("Couldn't instantiate Asset as Snap Field");
+                    Destroy(go);
                     return null;
                 }
             }
@@ -523,10 +525,9 @@ namespace WorldBuilder.Core.Components
 
                 ObjectIdentifierData objectIdentifierData = child.GetComponent<ObjectIdentifierData>();
 
-                // A nested identified object ends the whole loop, so later siblings are not copied
-                // either.
+                // A nested identified object is skipped; later siblings are still copied.
                 if (objectIdentifierData != null)
-                    return;
+                    continue;
 
                 MeshFilter meshFilter = child.GetComponent<MeshFilter>();
                 GameObject childClone = new GameObject("SnapFieldVisual_" + child.name);
@@ -585,7 +586,10 @@ namespace WorldBuilder.Core.Components
 
         void ShowVisualRenderers(bool show)
         {
-            // Throws if the visual has not been created yet or could not be built.
+            // A visual that is not created yet or could not be built has nothing to show or hide.
+            if (m_Visual == null)
+                return;
+
             Renderer[] renderers = m_Visual.GetComponentsInChildren<Renderer>();
 
             if (renderers != null && renderers.Length > 0)

@@ -95,8 +95,7 @@ namespace WorldBuilder.Core.Components
             {
                 using (CsvReader csv = new CsvReader(sr, config))
                 {
-                    // Computed before the headers are read, while m_Languages is still empty, so
-                    // it is always 0 and column 0 is used as the key.
+                    // The key column, taken from the headers once they are read.
                     int languageColumnIndex = GetLanguageIndex();
                     while (csv.Read())
                     {
@@ -110,6 +109,7 @@ namespace WorldBuilder.Core.Components
                             else
                             {
                                 GetHeaders(csv, out isChart);
+                                languageColumnIndex = m_Languages.Find(l => l.Key == "key")?.Index ?? 0;
                                 parsedHeaders = true;
                             }
                         }
@@ -185,8 +185,9 @@ namespace WorldBuilder.Core.Components
         {
             string key = csv.GetField(keyIndex);
 
-            // A duplicated key throws here.
-            m_TextLibrary.Add(key, new List<string>());
+            // A repeated key keeps its first row.
+            if (!m_TextLibrary.TryAdd(key, new List<string>()))
+                return;
 
             foreach (Language language in m_Languages)
             {

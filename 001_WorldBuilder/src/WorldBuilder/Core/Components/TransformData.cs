@@ -89,8 +89,7 @@ namespace WorldBuilder.Core.Components
                 transform.rotation.eulerAngles.y,
                 transform.rotation.eulerAngles.z);
 
-            // lossyScale is world scale, while loading writes to localScale; the two match only
-            // when the parents are unscaled.
+            // lossyScale is world scale; loading divides the parent's scale out again.
             m_Scale = new float3(transform.lossyScale.x,
                 transform.lossyScale.y,
                 transform.lossyScale.z);
@@ -145,14 +144,15 @@ namespace WorldBuilder.Core.Components
         }
 
         /// <summary>
-        /// Position and rotation are restored in world space, matching how they are saved.
+        /// Position, rotation and scale are restored in world space, matching how they are saved.
         /// </summary>
         public override void AfterDeserialization()
         {
             transform.position = new Vector3(m_Position.x, m_Position.y, m_Position.z);
             transform.rotation = Quaternion.Euler(m_Rotation.x, m_Rotation.y, m_Rotation.z);
 
-            transform.localScale = new Vector3(m_Scale.x, m_Scale.y, m_Scale.z);
+            Vector3 parentScale = transform.parent != null ? transform.parent.lossyScale : Vector3.one;
+            transform.localScale = new Vector3(m_Scale.x / parentScale.x, m_Scale.y / parentScale.y, m_Scale.z / parentScale.z);
         }
     }
 }

@@ -457,9 +457,14 @@ namespace WorldBuilder.Core.Components
             m_ModelSource = modelSource;
             if (modelSource == ModelSources.Object)
             {
+                // A world object already attached is given back to the scene, not destroyed.
                 if (m_Handle != null)
                 {
-                    Destroy(m_Handle.gameObject);
+                    ObjectIdentifierData objIdComp = m_Handle.gameObject.GetComponent<ObjectIdentifierData>();
+                    if (objIdComp != null)
+                        DisconnectLocationObjectHandle(objIdComp);
+                    else
+                        Destroy(m_Handle.gameObject);
                 }
 
                 TrySetLocationObjectAsHandle(m_ObjectGuid, true);
@@ -852,10 +857,12 @@ namespace WorldBuilder.Core.Components
             }
 
             // Retries once per frame, because the world object may load after this component is
-            // deserialized. Only a successful attach sets m_ObjectTransform and ends the loop.
-            while (m_ObjectTransform == null)
+            // deserialized. A successful attach, a refused object or a switch away from the Object
+            // source ends the loop.
+            while (m_ObjectTransform == null && m_ModelSource == ModelSources.Object)
             {
-                TrySetLocationObjectAsHandle(m_ObjectGuid);
+                if (TrySetLocationObjectAsHandle(m_ObjectGuid) != null)
+                    break;
                 yield return null;
             }
 

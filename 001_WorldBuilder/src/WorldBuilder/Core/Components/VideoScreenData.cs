@@ -525,9 +525,9 @@ namespace WorldBuilder.Core.Components
             GenerateMesh(m_Width, m_HeightControlBar, m_IsDoubleSided, m_ScreenType, m_MeshFilterTimeline);
 
             // Model position adjustment.
-            m_Timeline.transform.position = gameObject.transform.position + Vector3.down * m_HeightControlBar;
+            m_Timeline.transform.position = gameObject.transform.position + gameObject.transform.rotation * Vector3.down * m_HeightControlBar;
             // A 0.001 nudge along forward keeps the bar out of the exact plane of the screen.
-            m_Timeline.transform.position += Vector3.forward * 0.001f;
+            m_Timeline.transform.position += gameObject.transform.forward * 0.001f;
         }
 
         private void ScaleTimeIndicator()
@@ -545,10 +545,10 @@ namespace WorldBuilder.Core.Components
             if (m_TimeIndicator == null || m_VideoPlayer == null) return;
             
             // Model position adjustment.
-            m_TimeIndicator.transform.position = gameObject.transform.position + Vector3.down * m_HeightControlBar;
+            m_TimeIndicator.transform.position = gameObject.transform.position + gameObject.transform.rotation * Vector3.down * m_HeightControlBar;
             // The start position is one indicator width in from the left edge, matching the margin
             // removed from the travel width below.
-            m_TimeIndicator.transform.position += Vector3.right * m_Width * TIME_INDICATOR_RELATIVE_WIDTH;
+            m_TimeIndicator.transform.position += gameObject.transform.rotation * Vector3.right * m_Width * TIME_INDICATOR_RELATIVE_WIDTH;
 
             // Check frame is valid.
             if (m_VideoPlayer.frame == -1 || m_VideoPlayer.frameCount == 0) return;
@@ -560,7 +560,7 @@ namespace WorldBuilder.Core.Components
             // frame 150 of 300 it sits 0.98 further right than its start position.
             var currWidth = m_Width - m_Width * TIME_INDICATOR_RELATIVE_WIDTH * 2;
             
-            m_TimeIndicator.transform.position += Vector3.right * relativePosition * currWidth;
+            m_TimeIndicator.transform.position += gameObject.transform.rotation * Vector3.right * relativePosition * currWidth;
         }
 
         private void OnLoopPointReached(VideoPlayer videoPlayer)
@@ -615,8 +615,10 @@ namespace WorldBuilder.Core.Components
             else
             {                   
                 // Round-tripping through Uri normalises the address. A relative or malformed
-                // string throws UriFormatException here, before the player is touched.
-                m_VideoUrl = new Uri(url).ToString();
+                // string is not applied, and the player is not touched.
+                if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
+                    return;
+                m_VideoUrl = uri.ToString();
                 m_VideoPlayer.clip = null;
                 m_VideoPlayer.url = m_VideoUrl;
                 m_VideoPlayer.source = VideoSource.Url;

@@ -276,9 +276,9 @@ namespace WorldBuilder.Core.Components
         private void SetGravityFromSignal(bool oldValue, bool newValue)
         {
             SetGravity(newValue);
-            // m_Rigidbody is only assigned for Grabbable objects, so the signal must only reach
-            // those.
-            m_Rigidbody.useGravity = newValue;
+            // m_Rigidbody is only assigned for Grabbable objects, and editing removes it.
+            if (m_Rigidbody != null)
+                m_Rigidbody.useGravity = newValue;
         }
 
         private void HandleWorldBuilderAssets()
