@@ -71,7 +71,6 @@ namespace WorldBuilder.AssetManagment
             {
                 foreach (string filePath in filePaths)
                 {
-                    if (!File.Exists(filePath) || !path.EndsWith(FILE_ENDING)) return;
                     archive.CreateEntryFromFile(filePath, Path.GetFileName(filePath));
                 }
             }

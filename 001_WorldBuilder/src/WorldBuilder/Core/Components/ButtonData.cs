@@ -570,10 +570,9 @@ namespace WorldBuilder.Core.Components
                 m_ModelTop?.gameObject.SetActive(true);
                 m_ModelBottom?.gameObject.SetActive(true);
 
+                // The bottom model gets the user scale and offset once it is in place.
                 SetModelTop(m_ModelTopAssetGuid);
                 SetModelBottom(m_ModelBottomAssetGuid);
-                ChangeUserScaleFactorModelBottom(m_UserScaleFactorModelBottom);
-                ChangeUserPositionOffsetModelBottom(m_UserPositionOffsetModelBottom);
 
                 ShowDimensionsGizmo(true);
             }
@@ -1041,9 +1040,9 @@ namespace WorldBuilder.Core.Components
             SetImage(m_ImageAssetGuid);
             SetModelTop(m_ModelTopAssetGuid);
             SetModelBottom(m_ModelBottomAssetGuid);
+            // Outside mesh mode the models are not reloaded, so a kept bottom model takes its offset
+            // for the new dimensions here.
             ChangeUserScaleFactorModelBottom(m_UserScaleFactorModelBottom);
-            // Model reloads are not awaited, so the scale and offset applied here can reach the
-            // previous models.
             ChangeUserPositionOffsetModelBottom(m_UserPositionOffsetModelBottom);
         }
 
@@ -1419,12 +1418,9 @@ namespace WorldBuilder.Core.Components
                 return;
 
             m_UserRotationModelBottom = rotation;
+            // Reloading resets the bottom model's stored scale and position; SetModelBottom
+            // reapplies the user scale factor and offset once the model is in place.
             SetModelBottom(m_ModelBottomAssetGuid);
-            // Reloading resets the bottom model's stored scale and position, so the user scale
-            // factor and offset are reapplied. A model that arrives later gets them when it is
-            // placed.
-            ChangeUserScaleFactorModelBottom(m_UserScaleFactorModelBottom);
-            ChangeUserPositionOffsetModelBottom(m_UserPositionOffsetModelBottom);
         }
 
 

@@ -99,7 +99,7 @@ namespace WorldBuilder.Core.Components
                 {
                     VisibilityData visibilityData = exposedGameObject.GetComponent<VisibilityData>();
                     if(visibilityData != null)
-                        isVisible = exposedGameObject.GetComponent<VisibilityData>().IsVisible;
+                        isVisible = visibilityData.IsVisible;
                 }
                 m_ExposedChildrenVisibilities.Add(isVisible);
             }

@@ -96,7 +96,7 @@ namespace WorldBuilder.Core.Components
                 using (CsvReader csv = new CsvReader(sr, config))
                 {
                     // The key column, taken from the headers once they are read.
-                    int languageColumnIndex = GetLanguageIndex();
+                    int languageColumnIndex = 0;
                     while (csv.Read())
                     {
                         if (isChart)

@@ -458,14 +458,7 @@ namespace WorldBuilder.Core.Components
             if (modelSource == ModelSources.Object)
             {
                 // A world object already attached is given back to the scene, not destroyed.
-                if (m_Handle != null)
-                {
-                    ObjectIdentifierData objIdComp = m_Handle.gameObject.GetComponent<ObjectIdentifierData>();
-                    if (objIdComp != null)
-                        DisconnectLocationObjectHandle(objIdComp);
-                    else
-                        Destroy(m_Handle.gameObject);
-                }
+                ReleaseHandle();
 
                 TrySetLocationObjectAsHandle(m_ObjectGuid, true);
             }
@@ -551,18 +544,7 @@ namespace WorldBuilder.Core.Components
             // The GUID is recorded only after every check has passed.
             m_ObjectGuid = objectGuid;
 
-            // An existing handle that is a world object is given back to the scene. Any other
-            // handle, such as an asset instance or the cube, is destroyed.
-            if (m_Handle != null)
-            {
-                ObjectIdentifierData objIdComp = m_Handle.gameObject.GetComponent<ObjectIdentifierData>();
-                if (objIdComp != null)
-                {
-                    DisconnectLocationObjectHandle(objIdComp);
-                }
-                else
-                    Destroy(m_Handle.gameObject);
-            }
+            ReleaseHandle();
 
             // Positioning happens before reparenting, so the derived class sees the object where
             // it stood in the world.
@@ -821,6 +803,24 @@ namespace WorldBuilder.Core.Components
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// An existing handle that is a world object is given back to the scene. Any other
+        /// handle, such as an asset instance or the cube, is destroyed.
+        /// </summary>
+        private void ReleaseHandle()
+        {
+            if (m_Handle != null)
+            {
+                ObjectIdentifierData objIdComp = m_Handle.gameObject.GetComponent<ObjectIdentifierData>();
+                if (objIdComp != null)
+                {
+                    DisconnectLocationObjectHandle(objIdComp);
+                }
+                else
+                    Destroy(m_Handle.gameObject);
+            }
         }
 
         private void DisconnectLocationObjectHandle(ObjectIdentifierData obj)
