@@ -111,8 +111,8 @@ namespace WorldBuilder.Core.Components
         }
 
         /// <summary>
-        /// RigidbodyKinematicStateBeforeSnap is never assigned in this class, so restoring always
-        /// falls back to non-kinematic.
+        /// The snapped object and its kinematic state before the snap, which is put back when it
+        /// leaves the zone.
         /// </summary>
         class OccupyingObject
         {
