@@ -15,7 +15,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// D1-D2: files and documents imported into asset bundles.
+    /// Files and documents imported into asset bundles.
     /// </summary>
     [Collection("Engine")]
     public class AssetImportTests : IDisposable

@@ -19,7 +19,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// C1: assets of each type load from their bundles through Asset.Load and the importer; C2: built-in assets load
+    /// Assets of each type load from their bundles through Asset.Load and the importer; built-in assets load
     /// from the engine's Resources.
     /// </summary>
     [Collection("Engine")]

@@ -13,7 +13,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// D3-D5: import data, meta files and the asset database.
+    /// Import data, meta files and the asset database.
     /// </summary>
     [Collection("Engine")]
     public class AssetRecordsTests : IDisposable

@@ -10,7 +10,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A9: the rules per asset type.
+    /// The rules per asset type.
     /// </summary>
     [Collection("Engine")]
     public class AssetTypeUtilitiesTests

@@ -18,7 +18,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// F1: the button (ButtonData with ButtonPhysics) and the XR push button.
+    /// The button (ButtonData with ButtonPhysics) and the XR push button.
     /// </summary>
     [Collection("Engine")]
     public class ButtonTests : SceneTest

@@ -10,7 +10,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// B4 and B5: a command executed through the command system, a window and the style colour provider.
+    /// A command executed through the command system, a window and the style colour provider.
     /// </summary>
     [Collection("Engine")]
     public class CommandAndWindowTests

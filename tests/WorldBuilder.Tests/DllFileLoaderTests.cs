@@ -5,7 +5,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A8: reading an embedded text resource.
+    /// Reading an embedded text resource.
     /// </summary>
     public class DllFileLoaderTests
     {

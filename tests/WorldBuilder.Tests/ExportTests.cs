@@ -11,7 +11,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A5: export folders of a project.
+    /// Export folders of a project.
     /// </summary>
     public class ExportTests : IDisposable
     {

@@ -13,7 +13,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// E6-E8: lights, audio and gizmos.
+    /// Lights, audio and gizmos.
     /// </summary>
     [Collection("Engine")]
     public class LightAudioGizmoTests : SceneTest

@@ -10,7 +10,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// D7: material surface types, URP materials and WBMaterial's texture guid.
+    /// Material surface types, URP materials and WBMaterial's texture guid.
     /// </summary>
     public class MaterialTests
     {

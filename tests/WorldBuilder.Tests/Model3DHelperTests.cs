@@ -7,7 +7,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// C3: Model3DHelper.AdjustInstantiatedGltfImport on an instantiated model tree built here.
+    /// Model3DHelper.AdjustInstantiatedGltfImport on an instantiated model tree built here.
     /// </summary>
     [Collection("Engine")]
     public class Model3DHelperTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A1: the global parameter store.
+    /// The global parameter store.
     /// </summary>
     public class ParameterSystemTests
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A3: unpacking project templates and listing the template folders.
+    /// Unpacking project templates and listing the template folders.
     /// </summary>
     [Collection("Engine")]
     public class ProjectTemplateTests : IDisposable

@@ -20,7 +20,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// Base of the scene and interactive object tests (E1-E10, F1-F6): the started builder's singletons, objects,
+    /// Base of the scene and interactive object tests: the started builder's singletons, objects,
     /// signals and assets made by a test (removed after it), data components saved and restored as the builder does.
     /// </summary>
     public abstract class SceneTest : IDisposable
@@ -211,7 +211,7 @@ namespace WorldBuilder.Tests
     }
 
     /// <summary>
-    /// E2-E5: object identity, transform, visibility and visual objects.
+    /// Object identity, transform, visibility and visual objects.
     /// </summary>
     [Collection("Engine")]
     public class SceneObjectTests : SceneTest

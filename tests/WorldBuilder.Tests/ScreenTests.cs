@@ -14,7 +14,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// F3-F5: the screen and image screen, the image collection screen and the video screen.
+    /// The screen and image screen, the image collection screen and the video screen.
     /// </summary>
     [Collection("Engine")]
     public class ScreenTests : SceneTest

@@ -13,7 +13,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// C4: a Script asset's types become available through the runtime scripting manager; RuntimeScriptingData lists
+    /// A Script asset's types become available through the runtime scripting manager; RuntimeScriptingData lists
     /// them and adds one.
     /// </summary>
     [Collection("Engine")]

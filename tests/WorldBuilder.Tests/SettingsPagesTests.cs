@@ -17,7 +17,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// B2 and B3: the demo plugin's settings page and an importer plugin's page, opened through their menus.
+    /// The demo plugin's settings page and an importer plugin's page, opened through their menus.
     /// </summary>
     [Collection("Engine")]
     public class SettingsPagesTests : IDisposable

@@ -11,7 +11,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A2: the builder's settings file.
+    /// The builder's settings file.
     /// </summary>
     public class SettingsSystemTests : IDisposable
     {

@@ -13,7 +13,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// E1: the signal registry, typed signals and signal connectors.
+    /// The signal registry, typed signals and signal connectors.
     /// </summary>
     [Collection("Engine")]
     public class SignalsTests : SceneTest

@@ -12,7 +12,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// F2: the slider and the knob (SliderData, KnobData, ValueInteractableData with XRSlider and XRKnob).
+    /// The slider and the knob (SliderData, KnobData, ValueInteractableData with XRSlider and XRKnob).
     /// </summary>
     [Collection("Engine")]
     public class SliderKnobTests : SceneTest

@@ -24,7 +24,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// B1: the builder's start, its plugin loading and the localization rules the pages rest on.
+    /// The builder's start, its plugin loading and the localization rules the pages rest on.
     /// </summary>
     [Collection("Engine")]
     public class StartTests : IDisposable

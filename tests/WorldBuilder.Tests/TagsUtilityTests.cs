@@ -7,7 +7,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A7: comparing tag sets.
+    /// Comparing tag sets.
     /// </summary>
     public class TagsUtilityTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A10: localized text tables. In the engine collection: TextData parses through one shared temp file.
+    /// Localized text tables. In the engine collection: TextData parses through one shared temp file.
     /// </summary>
     [Collection("Engine")]
     public class TextDataTests

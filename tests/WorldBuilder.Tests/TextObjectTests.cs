@@ -14,7 +14,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// F6: the text object (TextObjectData with its TextMeshPro, border and background).
+    /// The text object (TextObjectData with its TextMeshPro, border and background).
     /// </summary>
     [Collection("Engine")]
     public class TextObjectTests : SceneTest

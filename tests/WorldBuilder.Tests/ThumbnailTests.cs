@@ -7,7 +7,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// D6: thumbnails from sky boxes, materials and textures, and their bytes.
+    /// Thumbnails from sky boxes, materials and textures, and their bytes.
     /// </summary>
     public class ThumbnailTests
     {

@@ -15,7 +15,7 @@ using static WorldBuilder.Core.Components.SnapFieldData;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// E9-E10: trigger zones and snap fields (objects are placed far from each other's tests).
+    /// Trigger zones and snap fields (objects are placed far from each other's tests).
     /// </summary>
     [Collection("Engine")]
     public class TriggerSnapTests : SceneTest

@@ -7,7 +7,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A6: input validation and its binding to UI fields.
+    /// Input validation and its binding to UI fields.
     /// </summary>
     public class ValidatorTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace WorldBuilder.Tests
 {
     /// <summary>
-    /// A4: filling the VRML template.
+    /// Filling the VRML template.
     /// </summary>
     public class VrmlGeneratorTests
     {
