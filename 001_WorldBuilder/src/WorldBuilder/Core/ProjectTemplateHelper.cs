@@ -65,12 +65,12 @@ namespace WorldBuilder.Core
             using (ZipArchive archive = ZipFile.Open(filePath, ZipArchiveMode.Read))
             {
                 // PROJECT_FOLDER_NAME = "Project"
-                string stringCompareToUse = ProjectTemplateHelper.PROJECT_FOLDER_NAME.ToLower();
+                string projectFolderName = ProjectTemplateHelper.PROJECT_FOLDER_NAME.ToLower();
                 // A case-insensitive match of a root "Project/" folder.
                 foreach (ZipArchiveEntry entry in archive.Entries)
                 {
                     // Prevent: "/local/path/to/main/htc_viveport_64_win/library/2044784536_Project_template.zip/Project/zones<--Project<--pictures/wbt_project_settings.json" from being caught and enabling sourceZipHasRootFolder
-                    if (entry.FullName.ToLower().StartsWith(stringCompareToUse + "/") && !entry.FullName.Contains(PROJECT_SETTINGS_FILE_NAME))
+                    if (entry.FullName.ToLower().StartsWith(projectFolderName + "/") && !entry.FullName.Contains(PROJECT_SETTINGS_FILE_NAME))
                     {
                         sourceZipHasRootFolder = true;
                         break;

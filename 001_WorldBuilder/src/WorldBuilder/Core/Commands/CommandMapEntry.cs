@@ -25,11 +25,11 @@ namespace WorldBuilder.Core.Commands
 
         public string VoiceCommand { get => m_VoiceCommand; }
 
-        public CommandMapEntry(Type commandType, string nameLocationKey, string descriptionLocalizationKey,
+        public CommandMapEntry(Type commandType, string nameLocalizationKey, string descriptionLocalizationKey,
          string mainKey, string modifier1 = null, string modifier2 = null, string voiceCommand = null)
         {
             m_CommandType = commandType;
-            m_NameLocalizationKey = nameLocationKey;
+            m_NameLocalizationKey = nameLocalizationKey;
             m_DescriptionLocalizationKey = descriptionLocalizationKey;
             m_MainKey = mainKey;
             m_Modifier1 = modifier1;

@@ -1380,8 +1380,8 @@ namespace WorldBuilder.Core.Components
             // The offset is given in world-like units but the bottom model sits under the scaled
             // button, so each axis is divided by the button dimension. Example: an offset x of 0.2
             // on a button 2 wide becomes a local 0.1.
-            Vector3 adjustedOffset = new Vector3(offset.x * 1.0f / m_ButtonDimensions.x, offset.y * 1.0f / m_ButtonDimensions.y,
-                offset.z * 1.0f / m_ButtonDimensions.z);
+            Vector3 adjustedOffset = new Vector3(offset.x / m_ButtonDimensions.x, offset.y / m_ButtonDimensions.y,
+                offset.z / m_ButtonDimensions.z);
             // The offset is added to the position stored when the model was loaded, so repeated
             // calls replace the previous offset instead of adding to it.
             m_ModelBottom.localPosition = m_ModelBottomLocalPosition + adjustedOffset;
@@ -1628,7 +1628,7 @@ namespace WorldBuilder.Core.Components
             surfaceMaterial.color = new Color(m_ClickedColor.r, m_ClickedColor.g, m_ClickedColor.b, 0.2f);
             MaterialHelper.SetSurfaceType(surfaceMaterial, MaterialHelper.SurfaceType.Transparent);
             dimensionsGizmoCube.GetComponent<Renderer>().material = surfaceMaterial;
-            dimensionsGizmoCube.layer = 10;
+            dimensionsGizmoCube.layer = GIZMO_LAYER;
             // The gizmo's collider is removed so it never catches presses meant for the button.
             Destroy(dimensionsGizmoCube.GetComponent<Collider>());
             m_DimensionsGizmo = dimensionsGizmoCube.transform;
@@ -1960,26 +1960,26 @@ namespace WorldBuilder.Core.Components
         private void ScaleFitModelXY(Transform model, Renderer renderer)
         {
             // Scale the model up or down, so that its xy-dimensions roughly fit into the panel dimensions
-            float wFact;
+            float scaleFactor;
             // Each factor maps the renderer's world size onto the button size. The smaller factor
             // is used so the model fits both axes. Example: bounds of 2x1 on a 1x1 button give
             // factors 0.5 and 1, so the model is scaled by 0.5.
-            float wFactCand = 1.0f / renderer.bounds.size.x;
+            float widthFactor = 1.0f / renderer.bounds.size.x;
             // Adjust factor according to the local scale of the renderer
-            wFactCand *= m_ButtonDimensions.x * transform.localScale.x;
+            widthFactor *= m_ButtonDimensions.x * transform.localScale.x;
 
-            float hFactCand = 1.0f / renderer.bounds.size.y;
+            float heightFactor = 1.0f / renderer.bounds.size.y;
             // Adjust factor according to the local scale of the renderer
-            hFactCand *= m_ButtonDimensions.y * transform.localScale.y;
+            heightFactor *= m_ButtonDimensions.y * transform.localScale.y;
 
-            if (wFactCand < hFactCand)
-                wFact = wFactCand;
+            if (widthFactor < heightFactor)
+                scaleFactor = widthFactor;
             else
-                wFact = hFactCand;
+                scaleFactor = heightFactor;
 
             // Multiplying keeps the counter-scale set in InstantiateModel. Calling this twice on
             // the same instance would scale it twice.
-            model.localScale *= wFact;
+            model.localScale *= scaleFactor;
         }
 
         /// <summary>
@@ -2016,12 +2016,12 @@ namespace WorldBuilder.Core.Components
             model.localPosition += zMax * Vector3.forward;
 
             // Now find the closest point on the boundary of the bounding collider
-            Vector3 baseIconClosestBoundaryPoint = mc.ClosestPoint(reference.position);
-            float distanceBaseIconClosestBoundaryPoint = (reference.position - baseIconClosestBoundaryPoint).magnitude;
+            Vector3 closestBoundaryPoint = mc.ClosestPoint(reference.position);
+            float distanceToClosestBoundaryPoint = (reference.position - closestBoundaryPoint).magnitude;
 
             // Adjust for local z scale of the button
-            distanceBaseIconClosestBoundaryPoint = distanceBaseIconClosestBoundaryPoint / m_ButtonDimensions.z / transform.localScale.z;
-            model.localPosition += distanceBaseIconClosestBoundaryPoint * Vector3.back; // move box closer to the reference object
+            distanceToClosestBoundaryPoint = distanceToClosestBoundaryPoint / m_ButtonDimensions.z / transform.localScale.z;
+            model.localPosition += distanceToClosestBoundaryPoint * Vector3.back; // move box closer to the reference object
 
         }
 

@@ -179,16 +179,16 @@ namespace WorldBuilder.Core.Components
             m_Held -= callback;
         }
 
-        internal void SetTouchBaseTransform(Transform transform)
+        internal void SetTouchBaseTransform(Transform touchBase)
         {
-            m_TouchBaseTransform = transform;
+            m_TouchBaseTransform = touchBase;
 
             SetTouchBasePositionToDefault();
         }
 
-        internal void SetBottomTransform(Transform transform)
+        internal void SetBottomTransform(Transform bottom)
         {
-            m_BottomTransform = transform;
+            m_BottomTransform = bottom;
 
         }
 

@@ -126,14 +126,8 @@ namespace WorldBuilder.Core.Components
                 if (!s_ShallowAssets.ContainsKey(assetGuid))
                     return null;
 
-                object value = null;
-                ShallowAsset asset = null;
-
-                asset = s_ShallowAssets[assetGuid];
-                value = asset.Object;
-
                 // A type mismatch gives null through the "as" cast rather than throwing.
-                return value as T;
+                return s_ShallowAssets[assetGuid].Object as T;
             }
             else
                 return GetObjectFromAssetGuid<T>(new Guid(assetGuid));
@@ -155,15 +149,9 @@ namespace WorldBuilder.Core.Components
             }
             else
             {
-                object value = null;
-                Asset asset = null;
-
                 // An unknown GUID gives a null asset, and the null-conditional call turns that
                 // into a null result.
-                asset = AssetDatabase.Instance.Search(assetGuid);
-                value = asset?.GetObject();
-
-                return value as T;
+                return AssetDatabase.Instance.Search(assetGuid)?.GetObject() as T;
             }
         }
         #endregion Getters / Setters

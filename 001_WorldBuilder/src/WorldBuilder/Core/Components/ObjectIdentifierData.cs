@@ -123,11 +123,10 @@ namespace WorldBuilder.Core.Components
             {
                 m_ExposedChildPaths = new List<List<int>>();
             }
-            int j = 0;
             for (int i = 0; i < m_ExposedChildPaths.Count; i++)
             {
                 List<int> childPath = m_ExposedChildPaths[i];
-                string exposedChildGuid = m_ExposedChildGuids[j];
+                string exposedChildGuid = m_ExposedChildGuids[i];
 
                 bool isVisible = true;
                 // Missing visibility entries default to visible.
@@ -135,7 +134,6 @@ namespace WorldBuilder.Core.Components
                     isVisible = m_ExposedChildrenVisibilities[i];
 
                 AddDataComponentsToExposedChild(childPath, exposedChildGuid, isVisible);
-                j++;
             }
         }
 
@@ -178,12 +176,12 @@ namespace WorldBuilder.Core.Components
         {
             // Keeps paths of the same length, then filters index by index; only an exact single
             // match counts as contained.
-            List<List<int>> list = m_ExposedChildPaths.FindAll(x => childPath.Count == x.Count);
+            List<List<int>> matchingPaths = m_ExposedChildPaths.FindAll(x => childPath.Count == x.Count);
             for (int i = 0; i < childPath.Count; i++)
             {
-                list.RemoveAll(x => x[i] != childPath[i]);
+                matchingPaths.RemoveAll(x => x[i] != childPath[i]);
             }
-            return list.Count == 1;
+            return matchingPaths.Count == 1;
         }
 
         public void RemoveExposedChildPath(List<int> path)
@@ -319,7 +317,7 @@ namespace WorldBuilder.Core.Components
                 oid.ChangeName(childGameObject.name);
                 var visibilityData = childGameObject.AddComponent<VisibilityData>();
                 visibilityData.ChangeVisibility(isVisible);
-                var transformData = childGameObject.AddComponent<TransformData>();
+                childGameObject.AddComponent<TransformData>();
             }
         }
     }

@@ -41,13 +41,13 @@ namespace WorldBuilder.Core.Components
         {
             // Only the types are returned; the names are dropped.
             List<KeyValuePair<string, System.Type>> availableViews = referenceProvider.RuntimeScriptingManager.GetAvailableRuntimeTypes(typeof(DataComponentInspectorViewBase));
-            List<System.Type> debugList = new();
+            List<System.Type> viewTypes = new();
 
             foreach (var viewPair in availableViews)
             {
-                debugList.Add(viewPair.Value);
+                viewTypes.Add(viewPair.Value);
             }
-            return debugList;
+            return viewTypes;
         }
 
         /// <summary>

@@ -74,11 +74,11 @@ namespace WorldBuilder.Core.Components
 
       // The same shader property is set again in AfterDeserialization; both places must stay in
       // step.
-      int cullMode = Shader.PropertyToID("_Cull");
+      int cullPropertyId = Shader.PropertyToID("_Cull");
 
       m_MeshRenderer.material = MaterialHelper.CreateURPSimpleLitMaterial();
       // A cull value of 0 turns off back-face culling, so the single quad shows from both sides.
-      m_MeshRenderer.material.SetFloat(cullMode, 0);
+      m_MeshRenderer.material.SetFloat(cullPropertyId, 0);
 
       // The body is only added here. Its isKinematic follows HasGravity only in
       // HandleHopperAssets.
@@ -214,10 +214,10 @@ namespace WorldBuilder.Core.Components
       m_MeshFilter = this.AddOrGetComponent<MeshFilter>();
       m_MeshRenderer = this.AddOrGetComponent<MeshRenderer>();
 
-      int cullMode = Shader.PropertyToID("_Cull");
+      int cullPropertyId = Shader.PropertyToID("_Cull");
 
       m_MeshRenderer.material = MaterialHelper.CreateURPSimpleLitMaterial();
-      m_MeshRenderer.material.SetFloat(cullMode, 0);
+      m_MeshRenderer.material.SetFloat(cullPropertyId, 0);
       ChangeHasShadow(m_HasShadow);
       // This must run after the renderer and material exist. The shadow mode is applied from the
       // loaded flag.

@@ -391,8 +391,7 @@ namespace WorldBuilder.Core.Components
                 return CloneObject();
             else if (m_SnapFieldType == SnapFieldTypes.Asset)
             {
-                GameObject spawnedAsset = await SpawnAsset();
-                return spawnedAsset;
+                return await SpawnAsset();
             }
             else
                 return CreateCube();

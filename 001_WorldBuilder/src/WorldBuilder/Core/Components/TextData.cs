@@ -83,7 +83,7 @@ namespace WorldBuilder.Core.Components
             // Short rows are allowed; missing fields come back as null instead of an error.
             config.MissingFieldFound = null;
 
-            bool isChart = true;
+            bool isTable = true;
             bool parsedHeaders = false;
 
             // The text goes through a fixed temp file, so concurrent calls share and overwrite the
@@ -96,27 +96,27 @@ namespace WorldBuilder.Core.Components
                 using (CsvReader csv = new CsvReader(sr, config))
                 {
                     // The key column, taken from the headers once they are read.
-                    int languageColumnIndex = 0;
+                    int keyColumnIndex = 0;
                     while (csv.Read())
                     {
-                        if (isChart)
+                        if (isTable)
                         {
                             if (parsedHeaders)
                             {
-                                GetEntries(csv, languageColumnIndex);
+                                GetEntries(csv, keyColumnIndex);
                                 continue;
                             }
                             else
                             {
-                                GetHeaders(csv, out isChart);
-                                languageColumnIndex = m_Languages.Find(l => l.Key == "key")?.Index ?? 0;
+                                GetHeaders(csv, out isTable);
+                                keyColumnIndex = m_Languages.Find(l => l.Key == "key")?.Index ?? 0;
                                 parsedHeaders = true;
                             }
                         }
 
                         // Input without a valid header is treated as one plain text stored whole
                         // under "key".
-                        if (!isChart)
+                        if (!isTable)
                         {
                             m_TextLibrary.Add("key", new List<string>());
                             m_TextLibrary["key"].Add(value);
@@ -134,7 +134,7 @@ namespace WorldBuilder.Core.Components
             File.Delete(path);
         }
 
-        void GetHeaders(CsvReader csv, out bool isChart)
+        void GetHeaders(CsvReader csv, out bool isTable)
         {
             bool validKeyParsed = false;
 
@@ -153,8 +153,7 @@ namespace WorldBuilder.Core.Components
                 {
                     if (field == language.ToLower())
                     {
-                        int index = i;
-                        m_Languages.Add(new Language() { Index = index, Key = field });
+                        m_Languages.Add(new Language() { Index = i, Key = field });
                         break;
                     }
                 }
@@ -173,11 +172,11 @@ namespace WorldBuilder.Core.Components
             if (m_Languages.Count <= 1 || !validKeyParsed)
             {
                 m_TextLibrary.Clear();
-                isChart = false;
+                isTable = false;
             }
             else
             {
-                isChart = true;
+                isTable = true;
             }
         }
 

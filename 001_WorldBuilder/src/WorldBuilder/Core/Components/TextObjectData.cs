@@ -422,7 +422,7 @@ namespace WorldBuilder.Core.Components
         public void ChangeText(string text)
         {
             m_Text = text;
-            m_TextMeshPro.text = (text);
+            m_TextMeshPro.text = text;
         }
 
         public void ChangeTextFontStyleBold(bool state)
@@ -542,7 +542,7 @@ namespace WorldBuilder.Core.Components
         /// </summary>
         private void GenerateBorderMesh(float width, float height, float borderWidth)
         {
-            var borderWidth100 = borderWidth / 100f;
+            var borderInset = borderWidth / 100f;
 
             var mesh = new Mesh();
             var vertices = new Vector3[]
@@ -552,10 +552,10 @@ namespace WorldBuilder.Core.Components
                 new Vector3(width, height, 0),                          // 2
                 new Vector3(0, height, 0),                              // 3
 
-                new Vector3(borderWidth100, borderWidth100, 0),                          // 4
-                new Vector3(width - borderWidth100, borderWidth100, 0),                  // 5
-                new Vector3(width - borderWidth100, height - borderWidth100, 0),         // 6
-                new Vector3(borderWidth100, height - borderWidth100, 0),                 // 7
+                new Vector3(borderInset, borderInset, 0),                          // 4
+                new Vector3(width - borderInset, borderInset, 0),                  // 5
+                new Vector3(width - borderInset, height - borderInset, 0),         // 6
+                new Vector3(borderInset, height - borderInset, 0),                 // 7
             };
 
             mesh.vertices = vertices;

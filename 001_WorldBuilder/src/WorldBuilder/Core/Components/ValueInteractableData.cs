@@ -127,16 +127,6 @@ namespace WorldBuilder.Core.Components
         /// </summary>
         [JsonIgnore]
         protected const string HANDLE_GAME_OBJECT_NAME = "Handle";
-
-        /// <summary>
-        /// Layer used for value interactables and their handles.
-        /// </summary>
-        private const int VALUE_INTERACTABLE_LAYER = 28;
-
-        /// <summary>
-        /// Unity's default layer.
-        /// </summary>
-        private const int DEFAULT_LAYER = 0;
         #endregion
 
         #region Properties
@@ -209,7 +199,7 @@ namespace WorldBuilder.Core.Components
                 Destroy(child.gameObject);
             }
 
-            gameObject.layer = VALUE_INTERACTABLE_LAYER;
+            gameObject.layer = INTERACTABLE_LAYER;
 
             GameObject visualsGo = new GameObject();
             visualsGo.name = VISUALS_GAME_OBJECT_NAME;
@@ -396,7 +386,7 @@ namespace WorldBuilder.Core.Components
 
                     // The layer is set on the whole hierarchy from this object down, which
                     // includes the newly created handle under Visuals.
-                    SetLayer(gameObject, VALUE_INTERACTABLE_LAYER);
+                    SetLayer(gameObject, INTERACTABLE_LAYER);
                 }
             }
         }
@@ -413,11 +403,11 @@ namespace WorldBuilder.Core.Components
             MaterialHelper.SetSurfaceType(modelMat, MaterialHelper.SurfaceType.Opaque);
             modelMat.SetColor("_BaseColor", m_DefaultModelColor);
 
-            GameObject visuals = new GameObject(HANDLE_GAME_OBJECT_NAME);
-            visuals.transform.parent = m_Visuals;
-            m_Handle = visuals.transform;
-            m_MeshFilter = visuals.AddComponent<MeshFilter>();
-            m_MeshRenderer = visuals.AddComponent<MeshRenderer>();
+            GameObject handle = new GameObject(HANDLE_GAME_OBJECT_NAME);
+            handle.transform.parent = m_Visuals;
+            m_Handle = handle.transform;
+            m_MeshFilter = handle.AddComponent<MeshFilter>();
+            m_MeshRenderer = handle.AddComponent<MeshRenderer>();
             m_MeshRenderer.sharedMaterial = modelMat;
 
             // The cube sits at the origin of Visuals. Its placement comes from
@@ -429,7 +419,7 @@ namespace WorldBuilder.Core.Components
 
             SetHandleRigidbodyProperties();
 
-            SetLayer(gameObject, VALUE_INTERACTABLE_LAYER);
+            SetLayer(gameObject, INTERACTABLE_LAYER);
         }
 
         /// <summary>
@@ -564,7 +554,7 @@ namespace WorldBuilder.Core.Components
 
             // This moves the handle onto the interactable layer. It is moved back to the default
             // layer on disconnect, so it can pass the layer check again next time.
-            SetLayer(gameObject, VALUE_INTERACTABLE_LAYER);
+            SetLayer(gameObject, INTERACTABLE_LAYER);
 
             return null;
         }
@@ -823,20 +813,20 @@ namespace WorldBuilder.Core.Components
             }
         }
 
-        private void DisconnectLocationObjectHandle(ObjectIdentifierData obj)
+        private void DisconnectLocationObjectHandle(ObjectIdentifierData handleObject)
         {
             // A null object is ignored, so callers may pass a failed lookup straight in.
-            if (obj == null)
+            if (handleObject == null)
             {
                 return;
             }
 
-            obj.SetParent(null);
-            obj.SetReconstructParent(true);
+            handleObject.SetParent(null);
+            handleObject.SetReconstructParent(true);
 
             // The layer is reset on the whole subtree, so the object can pass the layer check if
             // it is chosen as a handle again.
-            SetLayer(obj.gameObject, DEFAULT_LAYER);
+            SetLayer(handleObject.gameObject, DEFAULT_LAYER);
 
             m_Handle = null;
         }

@@ -484,12 +484,12 @@ namespace WorldBuilder.Core.Components
 
             // Only direct children named exactly "Timeline" or "TimeIndicator" are used. Missing
             // renderers and filters are added.
-            foreach (Transform item in gameObject.transform)
+            foreach (Transform child in gameObject.transform)
             {
                 // Timeline.
-                if (item.name == "Timeline")
+                if (child.name == "Timeline")
                 {
-                    m_Timeline = item.gameObject;
+                    m_Timeline = child.gameObject;
 
                     m_MeshFilterTimeline = m_Timeline.GetComponent<MeshFilter>();
                     if (m_MeshFilterTimeline == null) m_MeshFilterTimeline = m_Timeline.AddComponent<MeshFilter>();
@@ -500,9 +500,9 @@ namespace WorldBuilder.Core.Components
                     TransformTimeline();
                 }
                 // Time indicator.
-                else if (item.name == "TimeIndicator")
+                else if (child.name == "TimeIndicator")
                 {
-                    m_TimeIndicator = item.gameObject;
+                    m_TimeIndicator = child.gameObject;
 
                     m_MeshFilterTimeIndicator = m_TimeIndicator.GetComponent<MeshFilter>();
                     if (m_MeshFilterTimeIndicator == null) m_MeshFilterTimeIndicator = m_TimeIndicator.AddComponent<MeshFilter>();
@@ -558,9 +558,9 @@ namespace WorldBuilder.Core.Components
             // The indicator can travel across the full width minus one indicator width at each
             // end. For example, with m_Width 2 the indicator is 0.02 wide, so it travels 1.96; at
             // frame 150 of 300 it sits 0.98 further right than its start position.
-            var currWidth = m_Width - m_Width * TIME_INDICATOR_RELATIVE_WIDTH * 2;
+            var travelWidth = m_Width - m_Width * TIME_INDICATOR_RELATIVE_WIDTH * 2;
             
-            m_TimeIndicator.transform.position += gameObject.transform.rotation * Vector3.right * relativePosition * currWidth;
+            m_TimeIndicator.transform.position += gameObject.transform.rotation * Vector3.right * relativePosition * travelWidth;
         }
 
         private void OnLoopPointReached(VideoPlayer videoPlayer)

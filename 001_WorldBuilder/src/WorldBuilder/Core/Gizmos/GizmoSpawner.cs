@@ -39,7 +39,7 @@ namespace WorldBuilder.Core.Gizmos
             {
                 // The gizmo becomes a child, so it moves with the component and is destroyed along
                 // with it.
-                var instance = GameObject.Instantiate(gizmoData.Prefab, dataComponent.transform);
+                GameObject.Instantiate(gizmoData.Prefab, dataComponent.transform);
             }
             else
             {
