@@ -122,8 +122,7 @@ namespace WorldBuilder.AssetManagment
                         using (MemoryStream ms = new MemoryStream())
                         {
                             entryStream.CopyTo(ms);
-                            byte[] bytes = ms.ToArray();
-                            return bytes;
+                            return ms.ToArray();
                         }
                     }
                 }
@@ -155,8 +154,7 @@ namespace WorldBuilder.AssetManagment
                         using (MemoryStream ms = new MemoryStream())
                         {
                             entryStream.CopyTo(ms);
-                            byte[] bytes = ms.ToArray();
-                            return bytes;
+                            return ms.ToArray();
                         }
                     }
                 }

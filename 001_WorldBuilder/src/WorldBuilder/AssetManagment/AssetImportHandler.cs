@@ -53,8 +53,8 @@ namespace WorldBuilder.AssetManagment
             {
                 // Image sequences are the only type that accepts several paths, all bundled into
                 // one file.
-                var ImageSequenceLoadProcess = new CreateWBBFileForImageSequenceProcess(referenceProvider, importPaths, assetFilePath);
-                ImageSequenceLoadProcess.onFinished += (status => 
+                var imageSequenceProcess = new CreateWBBFileForImageSequenceProcess(referenceProvider, importPaths, assetFilePath);
+                imageSequenceProcess.onFinished += (status => 
                 {
                     if (status == Daltavio.Processes.Process.ProcessStatus.Success)
                     {
@@ -66,7 +66,7 @@ namespace WorldBuilder.AssetManagment
                     }
                     
                 });
-                ImageSequenceLoadProcess.Start();
+                imageSequenceProcess.Start();
             }
             else
             {

@@ -97,8 +97,8 @@ namespace WorldBuilder.AssetManagment
                 experimentalSelection.Root.style.flexShrink = 0f;
 
                 VisualElement experimentalContainer = elementFactory.CreateContainer(root);
-                Label experimentalTitleLabel = elementFactory.CreateLabelLocalized(experimentalContainer, EXPERIMENTAL_TYPE_NAMES_LABEL_KEY, LabelStyles.LabelFancy);
-                Label experimentalLabel = elementFactory.CreateLabel(experimentalContainer, GenerateSupportedFileTypesText(ExperimentalFileEndings), LabelStyles.Default);
+                elementFactory.CreateLabelLocalized(experimentalContainer, EXPERIMENTAL_TYPE_NAMES_LABEL_KEY, LabelStyles.LabelFancy);
+                elementFactory.CreateLabel(experimentalContainer, GenerateSupportedFileTypesText(ExperimentalFileEndings), LabelStyles.Default);
                 VisualElement infoBox = elementFactory.CreateInfoBoxLocalized(experimentalContainer, INFO_BOX_LABEL_KEY, InfoBoxStyles.Warning);
 
                 // Tab order matters: "on" is index 0 and "off" is index 1, which the

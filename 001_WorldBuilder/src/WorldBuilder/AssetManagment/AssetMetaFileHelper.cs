@@ -16,17 +16,17 @@ namespace WorldBuilder.AssetManagment
         /// </summary>
         public static string GenerateAssetMetaFilePath(IProject project, string folder, AssetMetaData metaData)
         {
-            return Path.Combine(project.AssetPath, folder, metaData.Id.ToString() + ".wbm");
+            return Path.Combine(project.AssetPath, folder, metaData.Id.ToString() + "." + META_FILE_ENDING);
         }
 
         public static string GenerateAssetMetaFilePath(string targetFolderPath, Guid id)
         {
-            return Path.Combine(targetFolderPath, id.ToString() + ".wbm");
+            return Path.Combine(targetFolderPath, id.ToString() + "." + META_FILE_ENDING);
         }
 
         public static string GenerateAssetMetaFilePathFromId(IProject project, string folder, string id)
         {
-            return Path.Combine(project.AssetPath, folder, id + ".wbm");
+            return Path.Combine(project.AssetPath, folder, id + "." + META_FILE_ENDING);
         }
 
         public static AssetMetaData Load(string path)
@@ -43,9 +43,7 @@ namespace WorldBuilder.AssetManagment
             try
             {
                 var raw = File.ReadAllText(path);
-                var metaData = JsonConvert.DeserializeObject<AssetMetaData>(raw);
-
-                return metaData;
+                return JsonConvert.DeserializeObject<AssetMetaData>(raw);
             }
             catch
             {

@@ -14,13 +14,13 @@ namespace WorldBuilder.AssetManagment
     public class CreateWBBFileForImageSequenceProcess : Process
     {
         private IReferenceProvider m_ReferenceProvider = null;
-        private List<string> m_AssetFilePaths;
+        private List<string> m_ImportPaths;
         private string m_DestinationPath;
 
-        public CreateWBBFileForImageSequenceProcess(IReferenceProvider referenceProvider, List<string> assetFilePaths, string destinationPath) : base("CreateWBBFileForImageSequence", null)
+        public CreateWBBFileForImageSequenceProcess(IReferenceProvider referenceProvider, List<string> importPaths, string destinationPath) : base("CreateWBBFileForImageSequence", null)
         {
             m_ReferenceProvider = referenceProvider;
-            m_AssetFilePaths = assetFilePaths;
+            m_ImportPaths = importPaths;
             m_DestinationPath = destinationPath;
         }
 
@@ -28,13 +28,13 @@ namespace WorldBuilder.AssetManagment
         {
             List<string> imagePaths = null;
             ChangeProgress(0);
-            if (m_AssetFilePaths.Count == 1)
+            if (m_ImportPaths.Count == 1)
             {
-                string ending = Path.GetExtension(m_AssetFilePaths[0]).ToLower();
+                string ending = Path.GetExtension(m_ImportPaths[0]).ToLower();
                 IAssetImporter assetImporter = m_ReferenceProvider.AssetImporter;
                 if (ending == ".pdf")
                 {
-                    yield return assetImporter.CreateTempPDFImages(m_AssetFilePaths[0], (result) => imagePaths = result);
+                    yield return assetImporter.CreateTempPDFImages(m_ImportPaths[0], (result) => imagePaths = result);
                     // An empty or failed conversion ends the process as failed with no bundle
                     // written. For slides, the error is reported through HandleProcessOutput.
                     if (imagePaths == null || imagePaths.Count == 0)
@@ -45,10 +45,10 @@ namespace WorldBuilder.AssetManagment
                 }
                 else if (ending == ".ppt" || ending == ".pptx")
                 {
-                    yield return assetImporter.CreateTempPowerPointImages(m_AssetFilePaths[0], (result, processOutput) =>
+                    yield return assetImporter.CreateTempPowerPointImages(m_ImportPaths[0], (result, processOutput) =>
                     {
                         imagePaths = result;
-                        HandleProcessOutput(imagePaths, processOutput, Path.GetFileName(m_AssetFilePaths[0]));
+                        HandleProcessOutput(imagePaths, processOutput, Path.GetFileName(m_ImportPaths[0]));
                     });
                     if (imagePaths == null || imagePaths.Count == 0)
                     {
@@ -59,7 +59,7 @@ namespace WorldBuilder.AssetManagment
                 else if (AssetTypeUtilities.GetAssetTypeByFileEnding(ending) == AssetTypes.Image)
                 {
                     // A single plain image is packed as given.
-                    imagePaths = m_AssetFilePaths;
+                    imagePaths = m_ImportPaths;
                 }
                 else
                 {
@@ -74,13 +74,13 @@ namespace WorldBuilder.AssetManagment
                 yield return null;
                 // Only the temporary page images are deleted; a single plain image is the user's
                 // own file and is kept.
-                if (imagePaths != m_AssetFilePaths) foreach (var path in imagePaths) File.Delete(path);
+                if (imagePaths != m_ImportPaths) foreach (var path in imagePaths) File.Delete(path);
             }
             else
             {
                 // The first file that is not an image fails the whole import before anything is
                 // written. With an empty list, imagePaths stays null and ToArray throws.
-                foreach(string file in m_AssetFilePaths)
+                foreach(string file in m_ImportPaths)
                 {
                     string ending = Path.GetExtension(file).ToLower();
                     if (AssetTypeUtilities.GetAssetTypeByFileEnding(ending) != AssetTypes.Image)
@@ -89,7 +89,7 @@ namespace WorldBuilder.AssetManagment
                         m_Status = ProcessStatus.Failed;
                         yield break;
                     }
-                    else imagePaths = m_AssetFilePaths;
+                    else imagePaths = m_ImportPaths;
                 }
                 ChangeProgress(0.5f);
                 yield return null;

@@ -52,52 +52,52 @@ namespace WorldBuilder.AssetManagment
             }
             else
             {
-                foreach (KeyValuePair<string, MemoryStream> memoryStream in m_AssetMemoryStreams)
+                foreach (KeyValuePair<string, MemoryStream> entry in m_AssetMemoryStreams)
                 {
-                    string filename = memoryStream.Key;
+                    string filename = entry.Key;
                     IAssetImporter assetImporter = m_ReferenceProvider.AssetImporter;
                     switch (m_AssetType)
                     {
                         case AssetTypes.Audio:
-                            yield return assetImporter.ImportAudioFromMemoryStream(memoryStream.Value, (clip) =>
+                            yield return assetImporter.ImportAudioFromMemoryStream(entry.Value, (clip) =>
                             {
                                 LoadedObject = clip;
                             }, filename);
                             break;
                         case AssetTypes.Model3d:
-                            yield return assetImporter.LoadModel3D(memoryStream.Value, filename, (loadedObj) => LoadedObject = loadedObj);
+                            yield return assetImporter.LoadModel3D(entry.Value, filename, (loadedObj) => LoadedObject = loadedObj);
                             break;
                         case AssetTypes.Image:
                             // Only the first frame is kept, so an empty result throws here.
-                            LoadedObject = assetImporter.ImportImage(memoryStream.Value, filename)[0];
+                            LoadedObject = assetImporter.ImportImage(entry.Value, filename)[0];
                             break;
                         case AssetTypes.Texture:
-                            LoadedObject = assetImporter.ImportImage(memoryStream.Value, filename)[0];
+                            LoadedObject = assetImporter.ImportImage(entry.Value, filename)[0];
                             break;
                         case AssetTypes.ImageSequence:
                             // Image sequences build up frames across entries in LoadedObject
                             // instead of replacing it.
-                            yield return LoadImageSequenceCoroutine(memoryStream.Value, filename, assetImporter);
+                            yield return LoadImageSequenceCoroutine(entry.Value, filename, assetImporter);
                             break;
                         case AssetTypes.SkyBox:
-                            LoadedObject = assetImporter.ImportCubemapMaterial((memoryStream.Value), filename);
+                            LoadedObject = assetImporter.ImportCubemapMaterial(entry.Value, filename);
                             break;
                         case AssetTypes.Material:
-                            WBMaterial wbMaterial = assetImporter.ImportMaterial(memoryStream.Value, filename);
+                            WBMaterial wbMaterial = assetImporter.ImportMaterial(entry.Value, filename);
                             // Dependants are worked out before the material is built, so the
                             // texture GUID is recorded even if the texture asset is not found.
                             DependantAssets = CreateDependantAssetsFromWBMaterial(wbMaterial);
                             LoadedObject = CreateMaterialFromWBMaterial(wbMaterial);
                             break;
                         case AssetTypes.Text:
-                            LoadedObject = assetImporter.ImportText(memoryStream.Value);
+                            LoadedObject = assetImporter.ImportText(entry.Value);
                             break;
                         case AssetTypes.Video:
                             string tempFilePath;
                             // Video is played from a file path, so the entry is written to disk
                             // first, either from the stream or pulled again from the bundle on
                             // disk.
-                            if (m_LoadVideoFromStream) tempFilePath = CreateTempFileFromZipEntry(memoryStream.Value, filename);
+                            if (m_LoadVideoFromStream) tempFilePath = CreateTempFileFromZipEntry(entry.Value, filename);
                             else tempFilePath = CreateTempFileFromZipEntry(filename);
                             LoadedObject = assetImporter.ImportVideoFileUrl(tempFilePath);
                             break;
@@ -145,7 +145,7 @@ namespace WorldBuilder.AssetManagment
         {
             // The file is written next to the bundle. For example, "a/b.wbb" with entry "v.mp4"
             // gives "a/b_v.mp4". Every ".wbb" in the path is replaced, not just the extension.
-            string filepath = m_LocalAssetPath.Replace(".wbb", "_" + zipEntryName);
+            string filepath = m_LocalAssetPath.Replace("." + AssetFileHelper.FILE_ENDING, "_" + zipEntryName);
             if (!IsInsideDirectory(filepath, Path.GetDirectoryName(m_LocalAssetPath)))
                 throw new IOException("Zip entry " + zipEntryName + " resolves outside of the asset directory.");
             if (!File.Exists(filepath))

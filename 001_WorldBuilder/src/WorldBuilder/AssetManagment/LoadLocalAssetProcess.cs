@@ -77,12 +77,12 @@ namespace WorldBuilder.AssetManagment
             {
                 // The archive stays open until the inner load has finished, since the yield sits
                 // inside this using block.
-                using (var zipStream = System.IO.Compression.ZipFile.OpenRead(m_Asset.LocalAssetPath))
+                using (var archive = System.IO.Compression.ZipFile.OpenRead(m_Asset.LocalAssetPath))
                 {
                     var fileMemoryStreams = new Dictionary<string, MemoryStream>();
 
                     // Iterate through each entry in the zip archive
-                    foreach (var entry in zipStream.Entries)
+                    foreach (var entry in archive.Entries)
                     {
                         // Folder entries have an empty name and hold no data.
                         if (string.IsNullOrEmpty(entry.Name)) continue;

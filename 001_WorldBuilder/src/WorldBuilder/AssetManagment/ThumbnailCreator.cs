@@ -72,13 +72,11 @@ namespace WorldBuilder.AssetManagment
             else if (Type == ThumbnailType.VideoFilePath)
             {
                 // ASCII turns non-ASCII path characters into '?', so such paths do not round-trip.
-                var data = System.Text.Encoding.ASCII.GetBytes((string)Data);
-                return data;
+                return System.Text.Encoding.ASCII.GetBytes((string)Data);
             }
             else if (Type == ThumbnailType.Texture)
             {
-                var data = ((Texture2D)Data).EncodeToPNG();
-                return data;
+                return ((Texture2D)Data).EncodeToPNG();
             }
             else
             {
@@ -159,7 +157,7 @@ namespace WorldBuilder.AssetManagment
         {
             //find out what the aspect ratio is and accordingly crop the skybox thumbnail to a center view.
             //margins are just a guess - must contain center view of skybox/environment in skybox texture
-            float textureAspectRatio = (float)texture.width / (float)texture.height;
+            float textureAspectRatio = (float)texture.width / texture.height;
 
             int textureColumnThumbnailStart = 0;
             int textureColumnThumbnailEnd = 0;
@@ -220,7 +218,7 @@ namespace WorldBuilder.AssetManagment
             if (material == null)
                 return null;
 
-            Texture2D colorTexture = new Texture2D(400, 400); // Adjust size as needed
+            Texture2D colorTexture = new Texture2D(Thumbnail.MAX_TEXTURE_THUMBNAIL_SIZE, Thumbnail.MAX_TEXTURE_THUMBNAIL_SIZE); // Adjust size as needed
 
             // Create an array of colors with the desired size
             Color[] colors = new Color[colorTexture.width * colorTexture.height];
@@ -330,31 +328,31 @@ namespace WorldBuilder.AssetManagment
             int originalWidth = originalTexture.width;
             int originalHeight = originalTexture.height;
 
-            float aspectRatio = 1.0f;
+            float scale = 1.0f;
 
             if (originalWidth > originalHeight)
             {
                 if (originalWidth > maxDimension)
                 {
-                    aspectRatio = (float)maxDimension / originalWidth;
+                    scale = (float)maxDimension / originalWidth;
                 }
             }
             else
             {
                 if (originalHeight > maxDimension)
                 {
-                    aspectRatio = (float)maxDimension / originalHeight;
+                    scale = (float)maxDimension / originalHeight;
                 }
             }
 
             // Exactly 1 only when no branch above set a scale, so the exact float compare holds.
-            if (aspectRatio == 1.0f)
+            if (scale == 1.0f)
             {
                 return originalTexture;
             }
 
-            int newWidth = Mathf.RoundToInt(originalWidth * aspectRatio);
-            int newHeight = Mathf.RoundToInt(originalHeight * aspectRatio);
+            int newWidth = Mathf.RoundToInt(originalWidth * scale);
+            int newHeight = Mathf.RoundToInt(originalHeight * scale);
 
             // An uncompressed format, since pixels cannot be written into a compressed one.
             Texture2D resizedTexture = new Texture2D(newWidth, newHeight, TextureFormat.RGBA32, false);
@@ -368,8 +366,8 @@ namespace WorldBuilder.AssetManagment
 
             // The inverse of the scale maps target pixels back to source pixels; 0.5 gives 2
             // source pixels per target pixel.
-            float widthScale = 1.0f / aspectRatio;
-            float heightScale = 1.0f / aspectRatio;
+            float widthScale = 1.0f / scale;
+            float heightScale = 1.0f / scale;
 
             for (int y = 0; y < newHeight; y++)
             {

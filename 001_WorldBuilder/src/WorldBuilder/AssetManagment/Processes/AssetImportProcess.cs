@@ -83,11 +83,11 @@ namespace WorldBuilder.AssetManagment.Processes
                 // pipe and stall it.
                 System.Text.StringBuilder output = new System.Text.StringBuilder();
                 System.Text.StringBuilder error = new System.Text.StringBuilder();
-                convertionProcess.OutputDataReceived += (obj, e) => { if (e.Data != null) output.AppendLine(e.Data); };
-                convertionProcess.ErrorDataReceived += (obj, e) => { if (e.Data != null) error.AppendLine(e.Data); };
+                convertionProcess.OutputDataReceived += (sender, e) => { if (e.Data != null) output.AppendLine(e.Data); };
+                convertionProcess.ErrorDataReceived += (sender, e) => { if (e.Data != null) error.AppendLine(e.Data); };
 
                 //On App finished
-                convertionProcess.Exited += (obj, e) =>
+                convertionProcess.Exited += (sender, e) =>
                 {
                     // Waits until the collected output is complete.
                     convertionProcess.WaitForExit();
