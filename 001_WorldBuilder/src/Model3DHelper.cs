@@ -86,9 +86,9 @@ public static class Model3DHelper
         }
     }
     
-    private static void CenterMeshPivot(Transform obj)
+    private static void CenterMeshPivot(Transform node)
     {
-        MeshFilter meshFilter = obj.GetComponent<MeshFilter>();
+        MeshFilter meshFilter = node.GetComponent<MeshFilter>();
         // Accessing meshFilter.mesh instantiates a per-object copy, so editing vertices does not
         // alter the shared asset.
         if (meshFilter != null && meshFilter.mesh != null)
@@ -113,25 +113,25 @@ public static class Model3DHelper
             mesh.RecalculateBounds();
 
             // Convert local center to world space
-            Vector3 worldCenter = obj.TransformPoint(center);
+            Vector3 worldCenter = node.TransformPoint(center);
             
             // Set object position globaly to the center of the mesh
-            obj.position = worldCenter;
+            node.position = worldCenter;
             
             // Adjust children position to avoid move them
-            for (int i = 0; i < obj.childCount; i++)
+            for (int i = 0; i < node.childCount; i++)
             {
-                Transform child = obj.GetChild(i);
+                Transform child = node.GetChild(i);
                 // Moving the parent to the centre shifted the children too; this world-space
                 // offset moves them back to where they were.
-                child.position += obj.TransformVector(-center);
+                child.position += node.TransformVector(-center);
             }
 
             // Add mesh collider if there is not one
-            MeshCollider meshCollider = obj.GetComponent<MeshCollider>();
+            MeshCollider meshCollider = node.GetComponent<MeshCollider>();
             if (meshCollider == null)
             {
-                meshCollider = obj.gameObject.AddComponent<MeshCollider>();
+                meshCollider = node.gameObject.AddComponent<MeshCollider>();
             }
             // Reassigned because the collider built earlier referenced the mesh before its
             // vertices shifted.

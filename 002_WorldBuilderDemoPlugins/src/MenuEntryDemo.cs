@@ -74,15 +74,15 @@ namespace WorldBuilderDemoPlugins
             dropdown.RegisterValueChangedCallback(DropdownChangeEventCallback);
         }
 
-        private void DropdownChangeEventCallback(ChangeEvent<string> dropdownLabel)
+        private void DropdownChangeEventCallback(ChangeEvent<string> changeEvent)
         {
             // Choices hold localized text, not keys, so the new value is matched by localizing
             // each key again; a value matching neither key leaves the cursor unchanged.
-            if (dropdownLabel.newValue == ReferenceProvider.LocalizationSystem.Localize(DROPDOWN_ENTRY_SET_DEFAULT_CURSOR_KEY))
+            if (changeEvent.newValue == ReferenceProvider.LocalizationSystem.Localize(DROPDOWN_ENTRY_SET_DEFAULT_CURSOR_KEY))
             {
                 ReferenceProvider.CursorController.SetCursor(Modes.Default);
             }
-            else if (dropdownLabel.newValue == ReferenceProvider.LocalizationSystem.Localize(DROPDOWN_ENTRY_SET_APPLY_CURSOR_KEY))
+            else if (changeEvent.newValue == ReferenceProvider.LocalizationSystem.Localize(DROPDOWN_ENTRY_SET_APPLY_CURSOR_KEY))
             {
                 ReferenceProvider.CursorController.SetCursor(Modes.Apply);
             }

@@ -16,17 +16,13 @@ namespace WorldBuilder.Misc
         /// <param name="fileName"> The logical filename of the embedded file. Most times namespace + filename.</param>
         public static string LoadTextFile(Assembly assembly, string fileName)
         {
-            var text = "";
-
             // A wrong resource name gives a null stream, which makes the StreamReader constructor
             // throw.
             using (var stream = assembly.GetManifestResourceStream(fileName))
             using (var reader = new StreamReader(stream))
             {
-                 text = reader.ReadToEnd();
+                return reader.ReadToEnd();
             }
-
-            return text;
         }
         #endregion
     }

@@ -79,10 +79,10 @@ namespace WorldBuilder.Misc
             // WINDOWS: CON, PRN, AUX, NUL, COM[1-9], LPT[1-9]
             // LINUX: none
             // MAC: none
-            const string folderNameRegex = @"^(CON|PRN|AUX|NUL|COM[1-9]|LPT[1-9])$";
+            const string reservedNamePattern = @"^(CON|PRN|AUX|NUL|COM[1-9]|LPT[1-9])$";
             // Matches the whole name only, so "CON" and "con" fail but "CON.txt" or "CONSOLE"
             // pass.
-            if (Regex.IsMatch(folderName, folderNameRegex, RegexOptions.IgnoreCase))
+            if (Regex.IsMatch(folderName, reservedNamePattern, RegexOptions.IgnoreCase))
             {
                 return false;
             }

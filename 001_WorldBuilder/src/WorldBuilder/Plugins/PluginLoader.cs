@@ -30,7 +30,7 @@ namespace WorldBuilder.Plugins
                 return plugins;
             }
 
-            HashSet<Type> made = new HashSet<Type>();
+            HashSet<Type> createdTypes = new HashSet<Type>();
             foreach (string folder in Directory.GetDirectories(pluginsFolder).OrderBy(f => f, StringComparer.Ordinal))
             {
                 foreach (string libraryPath in Directory.GetFiles(folder, "*.dll").OrderBy(f => f, StringComparer.Ordinal))
@@ -40,7 +40,7 @@ namespace WorldBuilder.Plugins
                         Assembly assembly = Assembly.LoadFrom(libraryPath);
                         foreach (Type type in assembly.GetTypes())
                         {
-                            if (type.IsAbstract || !typeof(PluginBase).IsAssignableFrom(type) || !made.Add(type))
+                            if (type.IsAbstract || !typeof(PluginBase).IsAssignableFrom(type) || !createdTypes.Add(type))
                             {
                                 continue;
                             }

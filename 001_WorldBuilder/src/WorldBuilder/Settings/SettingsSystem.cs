@@ -50,11 +50,9 @@ namespace  WorldBuilder.Settings
         /// </summary>
         public void Save()
         {
-            var settingsContainer = new List<Setting>();
-            var settingsList = m_ParameterSystem.ParameterListWithTypes();
-            foreach (var (item, type) in settingsList)
+            var settings = new List<Setting>();
+            foreach (var (setting, type) in m_ParameterSystem.ParameterListWithTypes())
             {
-                var setting = item;
                 var settingType = GetSettingTypeFromType(type);
 
                 if (settingType == SettingType.Unknown)
@@ -64,7 +62,7 @@ namespace  WorldBuilder.Settings
                     continue;
                 }
                 
-                settingsContainer.Add(new Setting
+                settings.Add(new Setting
                 {
                     key = setting.Key,
                     value = setting.Value,
@@ -73,7 +71,7 @@ namespace  WorldBuilder.Settings
             }
                 
             var container = new SettingsContainer();
-            container.settings = settingsContainer;
+            container.settings = settings;
 
             var json = JsonUtility.ToJson(container, true);
             File.WriteAllText(m_Filepath, json);

@@ -156,11 +156,11 @@ namespace WorldBuilder.Signals
         /// <summary>
         /// Object values have no conversions to other types.
         /// </summary>
-        public void SetObject(Core.Components.ObjectIdentifierData obj)
+        public void SetObject(Core.Components.ObjectIdentifierData value)
         {
             foreach (var output in m_OutgoingObjectSignals)
             {
-                output.ChangeValue(obj);
+                output.ChangeValue(value);
             }
         }
 
@@ -327,9 +327,9 @@ namespace WorldBuilder.Signals
                         floatSignal.OnValueChanged += InvokeFloatActions;
                         break;
                     case SignalTypes.String:
-                        var stringFloatSignal = signal as StringSignal;
-                        stringFloatSignal.OnValueChanged -= InvokeStringActions;
-                        stringFloatSignal.OnValueChanged += InvokeStringActions;
+                        var stringSignal = signal as StringSignal;
+                        stringSignal.OnValueChanged -= InvokeStringActions;
+                        stringSignal.OnValueChanged += InvokeStringActions;
                         break;
                     case SignalTypes.Object:
                         var objectSignal = signal as ObjectSignal;
@@ -361,8 +361,8 @@ namespace WorldBuilder.Signals
                         floatSignal.OnValueChanged -= InvokeFloatActions;
                         break;
                     case SignalTypes.String:
-                        var stringFloatSignal = signal as StringSignal;
-                        stringFloatSignal.OnValueChanged -= InvokeStringActions;
+                        var stringSignal = signal as StringSignal;
+                        stringSignal.OnValueChanged -= InvokeStringActions;
                         break;
                     case SignalTypes.Object:
                         var objectSignal = signal as ObjectSignal;

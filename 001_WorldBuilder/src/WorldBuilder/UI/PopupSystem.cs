@@ -45,14 +45,14 @@ namespace WorldBuilder.UI
             popup.Add(new Label(title) { name = "title" });
             popup.Add(new Label(text) { name = "text" });
             VisualElement buttonRow = new VisualElement { name = "buttons" };
-            foreach (PopupButton data in buttons)
+            foreach (PopupButton popupButton in buttons)
             {
-                Button button = new Button { text = data.label };
-                button.AddToClassList("popup-button-" + data.type.ToString().ToLowerInvariant());
+                Button button = new Button { text = popupButton.label };
+                button.AddToClassList("popup-button-" + popupButton.type.ToString().ToLowerInvariant());
                 button.clicked += () =>
                 {
-                    data.onClick?.Invoke();
-                    if (data.onClickClosePopup) ClosePopup(popup);
+                    popupButton.onClick?.Invoke();
+                    if (popupButton.onClickClosePopup) ClosePopup(popup);
                 };
                 buttonRow.Add(button);
             }

@@ -33,8 +33,7 @@ namespace WorldBuilder.UI
         {
             // Custom style values resolve only after the root element has been styled, so an early
             // call returns white.
-            var found = m_Document.rootVisualElement.customStyle.TryGetValue(new CustomStyleProperty<Color>(colorVarName), out var color);
-            if (found)
+            if (m_Document.rootVisualElement.customStyle.TryGetValue(new CustomStyleProperty<Color>(colorVarName), out var color))
                     return color;
                 else
                     return Color.white;

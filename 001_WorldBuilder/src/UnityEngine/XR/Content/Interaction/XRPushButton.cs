@@ -179,9 +179,9 @@ namespace UnityEngine.XR.Content.Interaction
             if (m_ToggleButton && m_Toggled)
                 minHeight = -m_PressDistance;
 
-            foreach (var interactor in m_HoveringInteractors.Values)
+            foreach (var pressInfo in m_HoveringInteractors.Values)
             {
-                var attachTransform = interactor.m_Interactor.GetAttachTransform(this);
+                var attachTransform = pressInfo.m_Interactor.GetAttachTransform(this);
 
                 // The offset from the button base is expressed in this object's local axes, with
                 // rotation and scale applied.
@@ -193,15 +193,15 @@ namespace UnityEngine.XR.Content.Interaction
                 {
                     // The side is decided only when an interactor enters the region, so one
                     // arriving from below the offset never pushes until it leaves and comes back.
-                    if (!interactor.m_InPressRegion)
+                    if (!pressInfo.m_InPressRegion)
                     {
-                        interactor.m_WrongSide = localPos.y < m_ButtonOffset;
+                        pressInfo.m_WrongSide = localPos.y < m_ButtonOffset;
                     }
 
-                    if (!interactor.m_WrongSide)
+                    if (!pressInfo.m_WrongSide)
                         minHeight = Mathf.Min(minHeight, localPos.y - m_ButtonOffset);
                 }
-                interactor.m_InPressRegion = inPressRegion;
+                pressInfo.m_InPressRegion = inPressRegion;
             }
 
             // Don't go further than the button is able to go
